@@ -1,0 +1,74 @@
+using PelmeLin.Common;
+using Plugin.Connectivity;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace PelmeLin
+{
+    public partial class App : Application
+    {
+        /// <summary>
+        /// Set by Cart before opening Details, so the details page can tell an edit from a new
+        /// item.
+        /// </summary>
+        public static bool isEdit = false;
+        public static bool isOffline = false;
+        public static bool isDouble = false;
+
+        public App()
+        {            
+            InitializeComponent();
+            InternetConnection connection = new InternetConnection();
+            // With a connection, saved credentials decide between the shell and the login page;
+            // without one the shell opens straight away, skipping login.
+            if (connection.IsConnected())
+            {
+                string username = Preferences.Get("username", string.Empty);
+                string password = Preferences.Get("password", string.Empty);
+
+                if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(password))
+                {
+                    MainPage = new AppShell();
+                }
+                else
+                {
+                    MainPage = new Login();
+                }                
+            }
+            else
+            {
+                isOffline = true;
+                // Stored so OnStart or OnResume can read the flag back after the app was
+                // suspended.
+                Preferences.Set("isOffline", true);
+                MainPage = new AppShell();
+            }
+        }
+
+        protected override void OnStart()
+        {
+            // Android restores the flag on start and saves it on sleep; iOS only restores it on
+            // resume.
+            if (Device.RuntimePlatform == Device.Android)
+            {
+                isOffline = Preferences.Get("isOffline", false);
+            }
+        }
+
+        protected override void OnSleep()
+        {
+            if (Device.RuntimePlatform == Device.Android)
+            {
+                Preferences.Set("isOffline", isOffline);
+            }
+        }
+
+        protected override void OnResume()
+        {
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                isOffline = Preferences.Get("isOffline", false);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace PelmeLin
+{
+    public partial class Product : ContentPage
+    {
+    }
+}
