@@ -15,36 +15,6 @@ namespace PelmeLin
         public static bool isOffline = false;
         public static bool isDouble = false;
 
-        public App()
-        {            
-            InitializeComponent();
-            InternetConnection connection = new InternetConnection();
-            // With a connection, saved credentials decide between the shell and the login page;
-            // without one the shell opens straight away, skipping login.
-            if (connection.IsConnected())
-            {
-                string username = Preferences.Get("username", string.Empty);
-                string password = Preferences.Get("password", string.Empty);
-
-                if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(password))
-                {
-                    MainPage = new AppShell();
-                }
-                else
-                {
-                    MainPage = new Login();
-                }                
-            }
-            else
-            {
-                isOffline = true;
-                // Stored so OnStart or OnResume can read the flag back after the app was
-                // suspended.
-                Preferences.Set("isOffline", true);
-                MainPage = new AppShell();
-            }
-        }
-
         protected override void OnStart()
         {
             // Android restores the flag on start and saves it on sleep; iOS only restores it on

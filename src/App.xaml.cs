@@ -43,21 +43,6 @@ namespace PelmeLin
             MainPage = new MainPage();
         }
 
-        protected override void OnStart()
-        {
-            // Handle when your app starts
-        }
-
-        protected override void OnSleep()
-        {
-            // Handle when your app sleeps
-        }
-
-        protected override void OnResume()
-        {
-            // Handle when your app resumes
-        }
-
         public static bool ChkConnection()
         {
             // Where the plugin is unsupported, this reports connected instead of blocking callers.

@@ -9,9 +9,18 @@ using Newtonsoft.Json;
 
 namespace PelmeLin
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookDetail : ContentPage
     {
+        private Label title1;
+        private Frame fcart;
+        private Label cart;
+        private Label username;
+        private Label billdate;
+        private ListView lstBook;
+        private Frame nocart;
+        private ContentView popup;
+        private ActivityIndicator activityIndicator;
+
         /// <summary>
         /// Hides the default back button because the custom title bar has its own.
         /// </summary>

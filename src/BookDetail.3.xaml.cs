@@ -1,34 +1,23 @@
 using System;
-
 using FFImageLoading.Forms;
-
-using PelmeLin.DependencyServices;
-using PelmeLin.LocalSqlDB;
-using PelmeLin.helper;
-using PelmeLin.Models;
-
-
-
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PanCardView.Extensions;
 
 namespace PelmeLin
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookDetail : ContentPage
     {
         /// <summary>
-        /// Page listing the items of a book order; every row is built in code from the template
-        /// below, and the page's XAML supplies listViewIP.
+        /// Loader of lstBook's row template: each order line is built in code, and gets its values
+        /// only through bindings on the row's item.
         /// </summary>
-        public BookDetail()
+        private sealed class aa
         {
-            InitializeComponent();
+            internal object[] parentValues;
+            internal BookDetail root;
 
-            // The factory runs once per row the list creates, so every view here is new for each
-            // row and gets its values only through bindings on the row's item.
-            listViewIP.ItemTemplate = new DataTemplate(() => {
+            internal object LoadDataTemplate()
+            {
                 Label IMAGENO = new Label()
                 {
                     TextColor = Color.White,
@@ -264,7 +253,7 @@ namespace PelmeLin
                 // Each item is wrapped in a ViewCell because a ListView ItemTemplate must produce
                 // cells rather than bare views.
                 return new ViewCell { View = framestk };
-            });
+            }
         }
 
     }

@@ -37,6 +37,25 @@ namespace PelmeLin
         }
 
         /// <summary>
+        /// Shows the stored cart again when the page comes back from Details or CartOrder.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            RefreshData();
+            base.OnAppearing();
+        }
+
+        async void Back_Tapped(object sender, EventArgs e)
+        {
+            await Navigation.PopModalAsync();
+        }
+
+        void Home_Clicked(object sender, EventArgs e)
+        {
+            Application.Current.MainPage = new Dashboard();
+        }
+
+        /// <summary>
         /// Rebuilds the list from the stored cart; call it after any change to the stored cart.
         /// </summary>
         public void RefreshData()

@@ -16,6 +16,7 @@ namespace PelmeLin
     {
         bool isTap = false;
         IList<Tables> _category;
+        List<TablesGrp> _groups;
         private string cBannerPrd = "";
         int cCode = 0;
         public Category()
@@ -135,6 +136,7 @@ namespace PelmeLin
                     groups.Add(group2);
                 }                   
 
+                _groups = groups;
                 lstCatg.ItemsSource = groups;
             }
             catch (Exception)
@@ -154,16 +156,22 @@ namespace PelmeLin
         {
             try
             {
-                var _cashCategory = new List<Tables>();
+                if (_groups == null) { return; }
+                var _cashGroups = new List<TablesGrp>();
                 if (!string.IsNullOrWhiteSpace(searchText))
                 {
-                    _cashCategory = _category.Where(c => c.CATEGORY.ToUpper().Contains(searchText.ToUpper())).ToList();
+                    foreach (var g in _groups)
+                    {
+                        var fg = new TablesGrp() { Heading = g.Heading };
+                        fg.AddRange(g.Where(c => c.CATEGORY.ToUpper().Contains(searchText.ToUpper())));
+                        _cashGroups.Add(fg);
+                    }
                 }
                 else
                 {
-                    _cashCategory = _category.ToList();
+                    _cashGroups = _groups;
                 }
-                lstCatg.ItemsSource = _cashCategory.ToList();
+                lstCatg.ItemsSource = _cashGroups;
             }
             catch (Exception ex)
             {

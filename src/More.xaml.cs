@@ -90,6 +90,7 @@ namespace PelmeLin
             list.Add(new Tables() { CCODE = 1, NAME = "About Us", PRD_IMAGE = "aboutus.png", });
             list.Add(new Tables() { CCODE = 2, NAME = "My Cart", PRD_IMAGE = "cart.png", });
             list.Add(new Tables() { CCODE = 8, NAME = "My Orders", PRD_IMAGE = "orders.png", });
+            list.Add(new Tables() { CCODE = 3, NAME = "Custom Order", PRD_IMAGE = "edit.png", });
             list.Add(new Tables() { CCODE = 4, NAME = "Contact", PRD_IMAGE = "contact.png", });
             list.Add(new Tables() { CCODE = 5, NAME = "Share this App", PRD_IMAGE = "share.png", });
             list.Add(new Tables() { CCODE = 6, NAME = "Suggestion", PRD_IMAGE = "feedback.png", });

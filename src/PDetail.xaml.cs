@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 
+using PanCardView;
 using PanCardView.EventArgs;
 
 using System;
@@ -29,19 +30,19 @@ namespace PelmeLin
         public PDetail()
         {
             InitializeComponent();
+            cview.ItemTemplate = new DataTemplate(LoadProductTemplate);
+            cview1.ItemTemplate = SliderTemplate();
         }
-        public PDetail(string code, string name)
+        public PDetail(string code, string name) : this()
         {
-            InitializeComponent();
             prd_code = code;
             prd_name = name;
             specification.IsVisible = false;
             GetProduct();
         }
 
-        public PDetail(string code, string name, IList<ProductDet> rProduct, bool rModal = false, string rType = "")
+        public PDetail(string code, string name, IList<ProductDet> rProduct, bool rModal = false, string rType = "") : this()
         {
-            InitializeComponent();
             prd_code = code;
             prd_name = name;
             specification.IsVisible = false;

@@ -7,7 +7,27 @@ namespace PelmeLin
 {
     public partial class Product : ContentPage
     {
-        private sealed partial class ProductCellTemplate
+        /// <summary>
+        /// The loaders of the page's list templates; InitializeComponent hands each the template,
+        /// list, layouts and page it serves.
+        /// </summary>
+        private abstract class TemplateLoader
+        {
+            internal object[] parentValues;
+            internal Product root;
+        }
+
+        private sealed class RelatedGroupHeaderTemplate : TemplateLoader
+        {
+            internal object LoadDataTemplate() => new RelatedGroupHeaderCell();
+        }
+
+        private sealed class RelatedItemTemplate : TemplateLoader
+        {
+            internal object LoadDataTemplate() => new RelatedItemCell();
+        }
+
+        private sealed partial class ProductItemTemplate : TemplateLoader
         {
             /// <summary>
             /// Builds one catalogue row: a rounded card holding the product photo on the left and

@@ -7,15 +7,8 @@ using Plugin.Connectivity;
 using Newtonsoft.Json;
 namespace PelmeLin
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Search : ContentPage
     {
-        /// <summary>
-        /// Tracks the results page, and is reset to 1 on every new search.
-        /// </summary>
-        int pageno = 1;
-        bool flag = true;
-        GridItemDetails gridItemDetails;
         Label title1;
         Frame fcart;
         Label cart;
@@ -24,10 +17,6 @@ namespace PelmeLin
         Frame nodet;
         ContentView popup;
         ActivityIndicator activityIndicator;
-        public Search()
-        {
-            InitializeComponent();
-        }
         #region Layout
         /// <summary>
         /// The page is built in code. The popup is added last to the absolute layout so it draws
@@ -136,8 +125,8 @@ namespace PelmeLin
                 Footer = "",
                 SeparatorColor = (Color)Application.Current.Resources["titleColor3"],
                 IsGroupingEnabled = true,
-                GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate),
-                ItemTemplate = new DataTemplate(LoadProductTemplate)
+                GroupHeaderTemplate = LoadDataTemplate(),
+                ItemTemplate = CreateProductTemplate()
             };
             lstProduct.ItemTapped += LstProduct_ItemTapped;
 
@@ -203,149 +192,6 @@ namespace PelmeLin
             Content = pageLayout;
         }
         #endregion
-        /// <summary>
-        /// The badge is refreshed each time the page appears, so cart changes made on other pages
-        /// show up. It is hidden only when the count text is exactly "0".
-        /// </summary>
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            if (cart != null)
-            {
-                cart.Text = BaseClass.cartcount;
-                if (BaseClass.cartcount == "0")
-                {
-                    fcart.IsVisible = false;
-
-                }
-                else
-                {
-                    fcart.IsVisible = true;
-
-                }
-            }
-        }
-        #region on Search Button Click
-        private void Button_Clicked(object sender, EventArgs e)
-        {
-            // Empty or missing search text is ignored, and no request is sent.
-            if (searchText == null) { return; }
-            if (searchText.Text == null) { return; }
-            if (searchText.Text == "") { return; }
-
-            // A new search starts again from page 1 and clears the old results before fetching.
-            pageno = 1;
-            flag = true;
-            lstProduct.ItemsSource = null;
-            getProduct(searchText.Text);
-        }
-        #endregion
-        #region Recall GetProducts
-        private void recall()
-        {
-            if (searchText == null) { return; }
-            if (searchText.Text == null) { return; }
-            if (searchText.Text == "") { return; }
-            gridItemDetails.BindingContext = null;
-            lstProduct.ItemsSource = null;
-            DataService dataService = new DataService();
-            nodet.IsVisible = false;
-            activityIndicator.IsRunning = true;
-            popup.IsVisible = true;
-            if ((CrossConnectivity.Current.IsConnected) == false)
-            {
-                DisplayAlert("Network Error", "No internet. Please check your internet setting.", "OK");
-                activityIndicator.IsRunning = false;
-                popup.IsVisible = false;
-                return;
-            }
-            var allBranches = dataService.getProduct(searchText.Text);
-            var asd = JsonConvert.DeserializeObject<RootObject>(allBranches.Result);
-
-            if (asd.status == "1")
-            {
-                flag = true;
-                nodet.IsVisible = false;
-                lstProduct.IsVisible = true;
-                lstProduct.ItemsSource = asd.data;
-                if (asd.data.Count == 0)
-                {
-                    nodet.IsVisible = true;
-                    lstProduct.IsVisible = false;
-                }
-            }
-            else
-            {
-                DisplayAlert("Message", asd.data, "OK");
-            }
-            activityIndicator.IsRunning = false;
-            popup.IsVisible = false;
-        }
-        #endregion
-        #region GetProducts
-        private void getProduct(string term)
-        {
-            if (searchText == null) { return; }
-            if (searchText.Text == null) { return; }
-            if (searchText.Text == "") { return; }
-            lstProduct.SeparatorColor = Color.LightSlateGray;
-            DataService dataService = new DataService();
-            gridItemDetails = new GridItemDetails();
-            nodet.IsVisible = false;
-            lstProduct.IsVisible = false;
-            activityIndicator.IsRunning = true;
-            // The grey overlay with the spinner covers the page before the connectivity check, and
-            // every exit path below hides it again.
-            popup.IsVisible = true;
-            // When offline, no request is made and the list stays hidden.
-            if ((CrossConnectivity.Current.IsConnected) == false)
-            {
-                DisplayAlert("Network Error", "No internet. Please check your internet setting.", "OK");
-                activityIndicator.IsRunning = false;
-                popup.IsVisible = false;
-                return;
-            }
-            var allBranches = dataService.getProduct(term);
-            var asd = JsonConvert.DeserializeObject<RootObject>(allBranches.Result);
-
-            // Only status "1" fills the list; any other status shows the response's data as the
-            // alert text.
-            if (asd.status == "1")
-            {
-                flag = true;
-                nodet.IsVisible = false;
-                lstProduct.IsVisible = true;
-                // Setting the source to null first makes the list rebind even when given a new
-                // result of the same shape.
-                lstProduct.ItemsSource = null;
-                lstProduct.ItemsSource = asd.data;
-                // An empty result hides the list and shows the "No Items" frame instead.
-                if (asd.data.Count == 0)
-                {
-                    nodet.IsVisible = true;
-                    lstProduct.IsVisible = false;
-                }
-            }
-            else
-            {
-                DisplayAlert("Message", asd.data, "OK");
-            }
-            activityIndicator.IsRunning = false;
-            popup.IsVisible = false;
-        }
-
-        #endregion
-        #region ItemTap Event
-        private async void LstProduct_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            if (searchText == null) { return; }
-            if (searchText.Text == null) { return; }
-            if (searchText.Text == "") { return; }
-            // Only taps on a Data item have a product to open.
-            var asd = e.Item as Data;
-            await Navigation.PushAsync(new ItemDetails(asd, 3));
-        }
-        #endregion
         protected override void OnDisappearing()
         {
             // Clears the results when the page is left, so coming back from details shows an empty
@@ -354,15 +200,6 @@ namespace PelmeLin
             ((ListView)lstProduct).SelectedItem = null;
             base.OnDisappearing();
         }
-        #region Cart Clicked
-        public void Cart_Clicked(object sender, EventArgs e)
-        {
-            // Records this screen under the "screen" preference before the cart replaces the whole
-            // main page, which also drops the current navigation stack.
-            Preferences.Set("screen", "Search");
-            Application.Current.MainPage = new NavigationPage(new Cart());
-        }
-        #endregion
     }
 
 }

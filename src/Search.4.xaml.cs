@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using Xamarin.Forms.Xaml;
 namespace PelmeLin
 {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class Search : ContentPage
     {
         private DataTemplate CreateProductTemplate()

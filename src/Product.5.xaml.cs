@@ -1,9 +1,0 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
-namespace PelmeLin
-{
-    public partial class Product : ContentPage
-    {
-    }
-}
