@@ -32,6 +32,9 @@ namespace PelmeLin
         public App()
         {
             InitializeComponent();
+            // The pages built in code cast the fonts to string: keep this platform's font names.
+            Resources["BoldFont"] = (string)(OnPlatform<string>)Resources["BoldFont"];
+            Resources["NormalFont"] = (string)(OnPlatform<string>)Resources["NormalFont"];
             pDeviceId = CrossDeviceInfo.Current.Id;
 
             var mainDisplayInfo = DeviceDisplay.MainDisplayInfo;
