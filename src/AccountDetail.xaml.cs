@@ -228,7 +228,7 @@ namespace PelmeLin
             string[] token = mobno.Text.Split(',');
             string action = await DisplayActionSheet("Call", "Cancel", null, token);
 
-            if (!string.IsNullOrWhiteSpace(action))
+            if (!string.IsNullOrWhiteSpace(action) && action != "Cancel")
             {
                 try
                 {

@@ -111,6 +111,7 @@ namespace PelmeLin
                 });
 
                 productCart = new ObservableCollection<product>(pendingCart.favoriles);
+                recyclerAllProducts.IsGroupingEnabled = false;
                 recyclerAllProducts.ItemsSource = productCart;
             }
         }

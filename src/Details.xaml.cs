@@ -42,7 +42,7 @@ namespace PelmeLin
             {
                 item.QTY = nqty.ToString();
                 item.REMARKS = remarks.Text;
-                item.AMT = (nqty * item.PRD_DP_AMT).ToString();
+                item.AMT = (nqty * item.PRD_DP_AMT).ToString("0.##");
             }
             _db.savePendingCart(JsonConvert.SerializeObject(pendingCart));
             OnClose(sender, e);

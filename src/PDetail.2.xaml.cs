@@ -95,7 +95,7 @@ namespace PelmeLin
                 QTY = qty.Text,
                 BILLDATE = DateTime.Today.ToString("dd-MM-yyyy"),
                 REMARKS = remarks.Text,
-                AMT = (int.Parse(qty.Text) * nrate).ToString(),
+                AMT = (int.Parse(qty.Text) * nrate).ToString("0.##"),
                 PRDSTATUS = "1"
             });
             _db.savePendingCart(JsonConvert.SerializeObject(pendingCart));

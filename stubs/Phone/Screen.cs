@@ -97,7 +97,7 @@ namespace PelmeLin.Phone
                     Add(lines, $"{prefix}[ImageButton {Source(imageButton.Source)}]{disabled}", e, name, FileName(imageButton.Source));
                     return;
                 case Image image:
-                    if (image.Source != null)
+                    if (image.Source != null || TapTarget(image) != null)
                         Add(lines, $"{prefix}[Image {Source(image.Source)}]", e, name, FileName(image.Source));
                     return;
                 case InputView input:
