@@ -15,16 +15,24 @@ namespace PelmeLin
         bool isTap = false;
         IList<Tables> _category;
         private string cCode;
-        private bool cModal;
+        private string cType;
 
-        public SubCatg(string code, bool modal)
+        public SubCatg(string code, bool modal) : this(code, modal, "S")
+        {
+        }
+
+        /// <summary>
+        /// type "S": a category's sub-categories; "SS": a sub-category's sub-sub-categories.
+        /// </summary>
+        protected SubCatg(string code, bool modal, string type)
         {
             InitializeComponent();
             string[] c = code.Split(new string[] { "`!~" }, StringSplitOptions.None);
             cCode = c[0];
             Title = c[1];
             title1.Text = c[1];
-            cModal = modal;
+            cType = type;
+            newarrv.IsVisible = cType == "SS";
             GetCategory();
         }
 
@@ -62,7 +70,7 @@ namespace PelmeLin
             {
                 HttpClient client = new HttpClient();
                 string parameters = "unid=" + App.pDeviceId;
-                parameters = parameters + "&ntype=" + "S";
+                parameters = parameters + "&ntype=" + cType;
                 parameters = parameters + "&cnd=" + cCode;
                 string url = "http://shop.example/adhoc/store/" + "getCategory.aspx" + "?" + parameters;
                 string response = await client.GetStringAsync(url);
@@ -112,7 +120,22 @@ namespace PelmeLin
             if (isTap == true) { return; }
             isTap = true;
             var t = e.Item as Tables;
-            await Navigation.PushAsync(new SubSubCatg(t.CCODE + "`!~" + t.CATEGORY, false));
+            if (cType == "S")
+            {
+                await Navigation.PushAsync(new SubSubCatg(t.CCODE + "`!~" + t.CATEGORY, false));
+            }
+            else
+            {
+                await Navigation.PushModalAsync(new NavigationPage(new Product(t.CCODE + "`!~" + t.CATEGORY, "I", true)), false);
+            }
+            isTap = false;
+        }
+
+        private async void NewArrv_Clicked(object sender, EventArgs e)
+        {
+            if (isTap == true) { return; }
+            isTap = true;
+            await Navigation.PushModalAsync(new NavigationPage(new Product(cCode + "`!~" + "New Arrivals", "N", true)), false);
             isTap = false;
         }
 
@@ -120,13 +143,14 @@ namespace PelmeLin
         {
             if (isTap == true) { return; }
             isTap = true;
-            if (cModal)
+            // Pushed from SubCatg, or the root of a modal NavigationPage (Category).
+            if (Navigation.NavigationStack.Count > 1)
             {
-                await Navigation.PopModalAsync();
+                await Navigation.PopAsync();
             }
             else
             {
-                await Navigation.PopAsync();
+                await Navigation.PopModalAsync();
             }
             isTap = false;
         }
