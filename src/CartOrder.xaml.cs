@@ -11,8 +11,7 @@ using Xamarin.Forms.Xaml;
 namespace PelmeLin
 {
     /// <summary>
-    /// Sends the pending cart to the server line by line, and clears it once every line went
-    /// through.
+    /// Sends the pending cart to the server line by line; the lines it takes leave the pending cart.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CartOrder : ContentPage
@@ -25,8 +24,13 @@ namespace PelmeLin
         {
             InitializeComponent();
             pendingCart = JsonConvert.DeserializeObject<pendingcart>(_db.pendingCart());
-            lstOrder.ItemsSource = pendingCart.favoriles;
-            lblAmt.Text = pendingCart.favoriles.Sum(x => decimal.Parse(x.AMT)).ToString("0.#");
+            ShowLines(pendingCart.favoriles);
+        }
+
+        void ShowLines(List<product> lines)
+        {
+            lstOrder.ItemsSource = lines;
+            lblAmt.Text = lines.Sum(x => decimal.Parse(x.AMT)).ToString("0.#");
         }
 
         async void OnSend(object sender, EventArgs e)
@@ -34,7 +38,8 @@ namespace PelmeLin
             ((Button)sender).IsEnabled = false;
             popup.IsVisible = true;
             activityIndicator.IsRunning = true;
-            int sent = 0;
+            // The lines the server does not take stay in the pending cart.
+            List<product> left = pendingCart.favoriles.ToList();
             try
             {
                 foreach (product item in pendingCart.favoriles)
@@ -48,13 +53,20 @@ namespace PelmeLin
                     parameters = parameters + "&prd_unit=" + HttpUtility.UrlEncode(item.PRD_UNIT);
                     string results = await new HttpClient().GetStringAsync("http://catalog-api.example/adhoc/ambikas//SaveCart.aspx?" + parameters);
                     var jsonResults = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(results);
-                    // 1: saved; 2: the server's cart holds the product already.
-                    if (byte.Parse(jsonResults[0]["result"].ToString()) == 0)
+                    byte result = byte.Parse(jsonResults[0]["result"].ToString());
+                    if (result == 1)
+                    {
+                        left.Remove(item);
+                    }
+                    else if (result == 2)
+                    {
+                        DependencyService.Get<IMessage>().ShortAlert(item.PRD_NAME + ": Item already exists in the cart. Kindly go to your cart and modify the quantity instead.");
+                    }
+                    else
                     {
                         DependencyService.Get<IMessage>().ShortAlert("Invalid User. Please check your subscription!");
                         break;
                     }
-                    sent++;
                 }
             }
             catch (Exception)
@@ -63,7 +75,7 @@ namespace PelmeLin
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;
             ((Button)sender).IsEnabled = true;
-            if (sent == pendingCart.favoriles.Count)
+            if (left.Count == 0)
             {
                 _db._DeleteCustomer();
                 DependencyService.Get<IMessage>().ShortAlert("Order sent successfully!");
@@ -71,6 +83,9 @@ namespace PelmeLin
             }
             else
             {
+                pendingCart.favoriles = left;
+                _db.savePendingCart(JsonConvert.SerializeObject(pendingCart));
+                ShowLines(left);
                 DependencyService.Get<IMessage>().ShortAlert("Order not sent completely. Please try again.");
             }
         }
