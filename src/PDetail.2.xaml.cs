@@ -62,8 +62,9 @@ namespace PelmeLin
 
         void comp(object sender, EventArgs e)
         {
-            // Throws on empty or non-numeric quantity text, since there is no try block here.
-            if(Convert.ToInt32(qty.Text) > 0)
+            int nqty = 0;
+            int.TryParse(qty.Text, out nqty);
+            if (nqty > 0)
             {
                 // Shows whatever AddCart returns turned into text in the cart badge.
                 cart.Text = AddCart(null, null).ToString();

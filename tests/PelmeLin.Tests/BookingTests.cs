@@ -56,7 +56,8 @@ namespace PelmeLin.Tests
             using var rig = new Rig();
             rig.Start(rig.Approved());
             OpenCooker(rig);
-            Assert.Contains("bar: cart: \"1\"", rig.Do("tap Book Now", "type qty 6", "tap Add to Cart"));
+            Assert.Contains("alert: Alert | Quantity must be greater than zero", rig.Do("tap Book Now", "tap Add to Cart"));
+            Assert.Contains("bar: cart: \"1\"", rig.Do("answer Ok", "type qty 6", "tap Add to Cart"));
             var s = rig.Do("swipe 2 cview", "tap Book Now", "type qty 12", "tap Add to Cart");
             Assert.Contains("bar: cart: \"2\"", s);
             Assert.DoesNotContain("qty: Entry", s);
