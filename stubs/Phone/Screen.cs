@@ -149,7 +149,8 @@ namespace PelmeLin.Phone
             void AddRow(int group, int index, Cell cell)
             {
                 rows.Add((group, index, cell));
-                lines.Add($"{indent}  {rows.Count}. {CellLine(cell)}");
+                var background = RowBackground(cell);
+                lines.Add($"{indent}  {rows.Count}. {CellLine(cell)}" + (background.A > 0 ? $" [background {background.ToHex()}]" : ""));
             }
             if (list.IsGroupingEnabled)
                 for (int g = 0; g < templated.Count; g++)
@@ -165,6 +166,15 @@ namespace PelmeLin.Phone
             if (controller.FooterElement != null)
                 Walk(controller.FooterElement, indent + "  ", lines);
             lines[headerLine] += $" ({rows.Count} rows)";
+        }
+
+        /// <summary>A row's colour: its view's, or the content's of the frames it is wrapped in.</summary>
+        private static Color RowBackground(Cell cell)
+        {
+            for (var view = (cell as ViewCell)?.View; view != null; view = (view as ContentView)?.Content)
+                if (view.BackgroundColor.A > 0)
+                    return view.BackgroundColor;
+            return Color.Default;
         }
 
         /// <summary>A cell's visible elements on one line.</summary>

@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
-using Xamarin.Forms;
 using Xunit;
 
 namespace PelmeLin.Tests
@@ -90,15 +86,13 @@ namespace PelmeLin.Tests
 
             s = rig.Do("tap back.png", "tap back.png", "tap New Arrivals");
             Assert.Contains("page: Product \"New Arrivals\"", s);
-            Assert.Matches(@"-- ""New Arrivals"" --\s+1\. .*""Code: P101"".*\s+2\. .*""Code: P103"".*\s+-- ""Related Products"" --\s+3\. .*""Code: P102""", s);
-            var colour = BackColours(rig);
-            Assert.Equal(App.pNewArrColor, colour["P101"]);
-            Assert.Equal(App.pNewArrColor, colour["P103"]);
-            Assert.True(string.IsNullOrEmpty(colour["P102"]));
+            // Unseen new arrivals are highlighted; related products are not.
+            Assert.Matches(@"-- ""New Arrivals"" --\s+1\. .*""Code: P101"".* \[background #FFA9CEEB\]\s+2\. .*""Code: P103"".* \[background #FFA9CEEB\]\s+-- ""Related Products"" --\s+3\. .*""Code: P102""[^\[]*\n", s + "\n");
 
             Assert.Contains("page: PDetail \"Aluminium Pressure Cooker 3 L\"", rig.Do("row 1"));
-            Assert.Contains("page: Product \"New Arrivals\"", rig.Do("tap back.png"));
-            Assert.True(string.IsNullOrEmpty(BackColours(rig)["P101"]), "a seen new arrival is no longer highlighted");
+            s = rig.Do("tap back.png");
+            Assert.Contains("page: Product \"New Arrivals\"", s);
+            Assert.Matches(@"1\. .*""Code: P101""[^\[]*\n\s+2\. .*\[background #FFA9CEEB\]", s); // a seen one is no longer highlighted
             Assert.Empty(rig.Crashes);
         }
 
@@ -145,14 +139,6 @@ namespace PelmeLin.Tests
             Assert.Contains("page: ProductImg \"Aluminium Pressure Cooker 3 L\"", s);
             Assert.Contains("img: [Image http://shop.example/adhoc/images/prd/P101_1.jpg]", s);
             Assert.Empty(rig.Crashes);
-        }
-
-        /// <summary>The BACKCOLOR of each product in the shown page's related list (the highlight is not drawn as text).</summary>
-        private static Dictionary<string, string> BackColours(Rig rig)
-        {
-            var page = rig.Phone.ShownPage;
-            var list = (ListView)page.GetType().GetField("lstrelated", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
-            return list.ItemsSource.Cast<IEnumerable<ProductDet>>().SelectMany(g => g).ToDictionary(p => p.PRD_CODE, p => p.BACKCOLOR);
         }
     }
 }
