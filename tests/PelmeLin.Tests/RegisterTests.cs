@@ -41,6 +41,7 @@ namespace PelmeLin.Tests
             var s = rig.Do("tap Register");
             Assert.Contains("page: Register \"OTP\"", s);
             Assert.Contains("otphead: \"Enter OTP sent to 98xxxxxx10\"", s);
+            Assert.Contains("resend: [Button Resend OTP(00:5", rig.Until("Resend OTP(00:5")); // the countdown runs
             Assert.Contains("alert: MAD | Invalid OTP.", rig.Do("type otp 000000", "tap Ok"));
             s = rig.Do("answer Ok", $"type otp {rig.Otp("reg1")}", "tap Ok");
             Assert.Contains("lblmsg: \"Your mobile number is verified and your registration is approved. Tap Check for Approval.\"", s);
