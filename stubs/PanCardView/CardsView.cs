@@ -1,6 +1,7 @@
 // Stand-in for the CardsView package (PanCardView; not served here): a view that shows one item of
 // its ItemsSource at a time through ItemTemplate. Selecting an index (a swipe on a phone) shows
-// that item and raises the events the pages handle.
+// that item and raises the events the pages handle; ItemAppearing comes once the caller has set the view up,
+// for the card then shown, as on a phone.
 using System.Collections;
 using System.Linq;
 using PanCardView.EventArgs;
@@ -21,6 +22,7 @@ namespace PanCardView
             propertyChanged: (b, o, n) => ((CardsView)b).OnSwiped());
 
         private View current;
+        private bool appearingPosted;
 
         public event CardsViewItemSwipedHandler ItemSwiped;
         public event CardsViewItemAppearingHandler ItemAppearing;
@@ -67,7 +69,16 @@ namespace PanCardView
             current = content is ViewCell cell ? cell.View : (View)content;
             current.BindingContext = item;
             Children.Insert(0, current);
-            ItemAppearing?.Invoke(this, new ItemAppearingEventArgs(item, SelectedIndex));
+            if (!appearingPosted)
+            {
+                appearingPosted = true;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    appearingPosted = false;
+                    if (current != null)
+                        ItemAppearing?.Invoke(this, new ItemAppearingEventArgs(SelectedItem, SelectedIndex));
+                });
+            }
             return true;
         }
     }

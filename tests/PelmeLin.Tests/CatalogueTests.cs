@@ -106,6 +106,10 @@ namespace PelmeLin.Tests
             Assert.Contains("lstCatg: list (4 rows)", s);
             foreach (var code in new[] { "P101", "P103", "P105", "P107" })
                 Assert.Contains($"\"Code: {code}\"", s);
+            Assert.Contains("page: PDetail \"Round Container Set of 3\"", rig.Do("row 3"));
+            s = rig.Do("tap back.png");
+            // Only the opened card is marked seen: row 1 keeps its highlight, row 3 loses it.
+            Assert.Matches(@"1\. .*""Code: P101"".* \[background #FFA9CEEB\]\s+2\. .*\[background #FFA9CEEB\]\s+3\. .*""Code: P105""[^\[]*\n", s);
             s = rig.Do("type Search steel");
             Assert.Contains("lstCatg: list (1 rows)", s);
             Assert.Contains("\"Steel Pressure Cooker 3 L\"", s);
