@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
+using FFImageLoading.Forms.Platform;
 using PelmeLin.Droid.Other;
 using Plugin.Connectivity;
 using Plugin.CurrentActivity;
@@ -10,7 +11,7 @@ using Xamarin.Forms.Platform.Android;
 
 namespace PelmeLin.Droid
 {
-    [Activity(Label = "PelmeLin", Icon = "@drawable/ic_stat_PelmeLin", Theme = "@style/MyTheme",
+    [Activity(Label = "PelmeLin", MainLauncher = true, Icon = "@drawable/ic_stat_PelmeLin", Theme = "@style/MyTheme",
          ConfigurationChanges = Android.Content.PM.ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.Orientation,
         ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
     public class MainActivity : FormsAppCompatActivity
@@ -32,6 +33,10 @@ namespace PelmeLin.Droid
             global::Xamarin.Forms.Forms.Init(this, bundle);
             // Registers this activity so plugins that need the current activity can find it.
             CrossCurrentActivity.Current.Init(this, bundle);
+            // Launcher, Browser, PhoneDialer, Share and the media plugin's permission requests need
+            // Essentials to know this activity; every CachedImage needs its renderer.
+            Xamarin.Essentials.Platform.Init(this, bundle);
+            CachedImageRenderer.Init(true);
             LoadApplication(new App());
         }
 
