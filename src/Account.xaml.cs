@@ -80,7 +80,10 @@ namespace PelmeLin
                     lstparty.IsVisible = false;
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                DisplayAlert(App.pTitle, "Please try again later", "Ok");
+            }
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;
 

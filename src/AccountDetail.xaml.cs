@@ -81,12 +81,15 @@ namespace PelmeLin
 
                 Reseller result = RessJson.ElementAt(0);
 
-                logo.Source = new UriImageSource
+                if (Uri.TryCreate(result.LOGO, UriKind.Absolute, out Uri logoUri))
                 {
-                    Uri = new Uri(result.LOGO),
-                    CachingEnabled = false,
-                    CacheValidity = new TimeSpan(1, 0, 0)
-                };
+                    logo.Source = new UriImageSource
+                    {
+                        Uri = logoUri,
+                        CachingEnabled = false,
+                        CacheValidity = new TimeSpan(1, 0, 0)
+                    };
+                }
 
                 compname.Text = result.PAR_NAME;
 
@@ -198,6 +201,7 @@ namespace PelmeLin
             {
                 activityIndicator.IsRunning = false;
                 popup.IsVisible = false;
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
         }
 

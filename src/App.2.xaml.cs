@@ -18,10 +18,10 @@ namespace PelmeLin
         protected override void OnStart()
         {
             // Android restores the flag on start and saves it on sleep; iOS only restores it on
-            // resume.
+            // resume. A restored flag holds only while there is still no connection.
             if (Device.RuntimePlatform == Device.Android)
             {
-                isOffline = Preferences.Get("isOffline", false);
+                isOffline = Preferences.Get("isOffline", false) && !ChkConnection();
             }
         }
 
@@ -37,7 +37,7 @@ namespace PelmeLin
         {
             if (Device.RuntimePlatform == Device.iOS)
             {
-                isOffline = Preferences.Get("isOffline", false);
+                isOffline = Preferences.Get("isOffline", false) && !ChkConnection();
             }
         }
     }

@@ -78,7 +78,7 @@ namespace PelmeLin
                     // Negative balances print without a minus sign, so the suffix carries the
                     // sign. Zero gets " Db".
                     culture.NumberFormat.NegativeSign = "";
-                    result = String.Format(culture, "{0:c}", text);
+                    result = String.Format(culture, "{0:c}", gtotal);
                     if (gtotal > 0)
                         result += " Cr";
                     else

@@ -94,7 +94,7 @@ namespace PelmeLin
             }
             catch (Exception e)
             {
-
+                DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;

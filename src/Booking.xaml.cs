@@ -84,7 +84,7 @@ namespace PelmeLin
             {
                 HttpClient oClient = new HttpClient();
                 var dtls = "unid=" + App.pDeviceId;
-                dtls += "&type=" + "O";
+                dtls += "&type=" + (cType ?? "O");
                 dtls += "&option=" + "summary";
                 dtls += "&cnd=";
 
@@ -107,6 +107,7 @@ namespace PelmeLin
             }
             catch (Exception)
             {
+                DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
 
             popup.IsVisible = false;

@@ -117,8 +117,8 @@ namespace PelmeLin
         }
 
         /// <summary>
-        /// An item is opened only while online. The details page opens once for each stored item
-        /// whose BILLDATE and PRD_CODE match, so duplicates push it more than once.
+        /// An item is opened only while online. The details page opens once, for the first stored
+        /// item whose BILLDATE and PRD_CODE match.
         /// </summary>
         void OnMore(object sender, System.EventArgs e)
         {
@@ -136,6 +136,7 @@ namespace PelmeLin
                         var page = new Details(prod);
                         page.BindingContext = prod;
                         Navigation.PushModalAsync(page);
+                        break;
                     }
                 }
             }

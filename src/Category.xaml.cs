@@ -141,7 +141,7 @@ namespace PelmeLin
             }
             catch (Exception)
             {
-
+                DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;
@@ -236,7 +236,7 @@ namespace PelmeLin
             }
             catch (Exception)
             {
-
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
         }
 

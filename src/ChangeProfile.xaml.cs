@@ -89,7 +89,7 @@ namespace PelmeLin
             }
             catch (Exception)
             {
-
+                DependencyService.Get<IMessage>().ShortAlert("Please try again later");
             }
             activityIndicator.IsRunning = false;
             popup.IsVisible = false;
@@ -170,8 +170,7 @@ namespace PelmeLin
 
                 userimg.Source = ImageSource.FromStream(() =>
                 {
-                    cStream = _mediaFile.GetStream();
-                    return _mediaFile.GetStream();
+                    return cStream = _mediaFile.GetStream();
                 });
 
             }
@@ -189,6 +188,7 @@ namespace PelmeLin
                 if (!CrossMedia.Current.IsPickPhotoSupported)
                 {
                     DependencyService.Get<IMessage>().ShortAlert("Permission not granted to photos.");
+                    return;
                 }
                 MediaFile file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                 {
@@ -210,8 +210,7 @@ namespace PelmeLin
 
                 userimg.Source = ImageSource.FromStream(() =>
                 {
-                    cStream = _mediaFile.GetStream();
-                    return _mediaFile.GetStream();
+                    return cStream = _mediaFile.GetStream();
                 });
 
             }
@@ -243,6 +242,11 @@ namespace PelmeLin
                             DependencyService.Get<IMessage>().ShortAlert("Error in Updating Profile.");
                         }
                     }
+                    else
+                    {
+                        userimg.Source = null;
+                        DependencyService.Get<IMessage>().ShortAlert("Error in Updating Profile.");
+                    }
                 }
                 activityIndicator.IsRunning = false;
                 popup.IsVisible = false;
@@ -251,6 +255,7 @@ namespace PelmeLin
             {
                 activityIndicator.IsRunning = false;
                 popup.IsVisible = false;
+                DependencyService.Get<IMessage>().ShortAlert("Error in Updating Profile.");
             }
             saveimg.IsVisible = false;
             editimg.IsVisible = true;
@@ -281,7 +286,7 @@ namespace PelmeLin
                 DisplayAlert(App.pTitle, "Please enter Mobile No.", "Ok");
                 isValid = true;
             }
-            else if (mobno.Text.Substring(0, 1) == "0" || mobno.Text.Substring(0, 1) == "+" || mobno.Text.Length <= 9)
+            else if (mobno.Text.Substring(0, 1) == "0" || mobno.Text.Substring(0, 1) == "+" || mobno.Text.Length <= 9 || !mobno.Text.All(char.IsDigit))
             {
                 DisplayAlert(App.pTitle, "Please enter a valid 10 digit Mobile No. It should not start with 0 or + ", "Ok");
                 isValid = true;
@@ -342,10 +347,10 @@ namespace PelmeLin
                 urlParameters = urlParameters + "&compname=" + HttpUtility.UrlEncode(compname.Text);
                 urlParameters = urlParameters + "&remarks=" + HttpUtility.UrlEncode(remarks.Text);
                 urlParameters = urlParameters + "&mobno=" + HttpUtility.UrlEncode(mobno.Text);
-                string s = add1.Text;
+                string s = add1.Text ?? "";
                 s = s.Replace(Environment.NewLine, " ");
                 urlParameters = urlParameters + "&par_add1=" + HttpUtility.UrlEncode(s);
-                urlParameters = urlParameters + "&gstin=" + gstin.Text;
+                urlParameters = urlParameters + "&gstin=" + HttpUtility.UrlEncode(gstin.Text);
                 string json = await _client.GetStringAsync("http://orders.example/adhoc/ambikas/UpdateUser.aspx?" + urlParameters);
                 List<Dictionary<string, Object>> lst;
                 lst = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
@@ -362,7 +367,7 @@ namespace PelmeLin
             }
             catch (Exception)
             {
-
+                DependencyService.Get<IMessage>().ShortAlert("Details not saved");
             }
             activityIndicator.IsRunning = false;
             popup.IsVisible = false;

@@ -75,6 +75,7 @@ namespace PelmeLin
             {
                 activityIndicator.IsRunning = false;
                 popup.IsVisible = false;
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
         }
         async void Cart_Clicked(object sender, EventArgs e)

@@ -104,8 +104,7 @@ namespace PelmeLin
                         DependencyService.Get<IMessage>().ShortAlert("Image Loaded Sucessfully");
                         img.Source = ImageSource.FromStream(() => 
                         {
-                            cStream = file.GetStream();
-                            return file.GetStream();
+                            return cStream = file.GetStream();
                         });
                     }
                     else
@@ -114,6 +113,7 @@ namespace PelmeLin
                         if (!CrossMedia.Current.IsPickPhotoSupported)
                         {
                             DependencyService.Get<IMessage>().ShortAlert("Permission not granted to photos.");
+                            return;
                         }
                         var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                         {
@@ -131,13 +131,13 @@ namespace PelmeLin
                         DependencyService.Get<IMessage>().ShortAlert("Image Loaded Sucessfully");
                         img.Source = ImageSource.FromStream(() =>
                         {
-                            cStream = file.GetStream();
-                            return file.GetStream();
+                            return cStream = file.GetStream();
                         });
                     }
                 }
                 catch (Exception ex)
                 {
+                    DependencyService.Get<IMessage>().ShortAlert("Cannot Load Image");
                 }
             }
         }
@@ -204,6 +204,7 @@ namespace PelmeLin
             {
                 activityIndicator.IsRunning = false;
                 popup.IsVisible = false;
+                DependencyService.Get<IMessage>().ShortAlert("Details not saved");
             }
         }
         async void SaveImage(string rbillno)
@@ -234,6 +235,7 @@ namespace PelmeLin
             {
                 activityIndicator.IsRunning = false;
                 popup.IsVisible = false;
+                DependencyService.Get<IMessage>().ShortAlert("Error in Updating Custom Order Image.");
             }
 
         }

@@ -151,7 +151,9 @@ namespace PelmeLin
                         DependencyService.Get<IMessage>().ShortAlert("Shared Successfully");
                     }
                     catch (Exception ex)
-                    { }
+                    {
+                        DependencyService.Get<IMessage>().ShortAlert("Please try again later");
+                    }
                     break;
 
                 case 6:
@@ -221,7 +223,10 @@ namespace PelmeLin
                 }
             }
             catch (Exception ex)
-            { }
+            {
+                DependencyService.Get<IMessage>().ShortAlert("Sorry but due to some technical reasons we have not received your feedback. Please try again in some time.");
+                return;
+            }
             sendfdbk.IsVisible = false;
         }
         async void OnSignout(object sender, EventArgs e)
@@ -244,7 +249,9 @@ namespace PelmeLin
                 Application.Current.MainPage = new MainPage();
             }
             catch (Exception ex)
-            { }
+            {
+                DependencyService.Get<IMessage>().ShortAlert("Please try again later");
+            }
         }
 
         private void Close_Clicked(object sender, EventArgs e)

@@ -111,6 +111,7 @@ namespace PelmeLin
             }
             catch (Exception)
             {
+                DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
             activityIndicator.IsRunning = false;
             popup.IsVisible = false;

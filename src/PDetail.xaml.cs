@@ -143,6 +143,10 @@ namespace PelmeLin
 
 
 
+            if (_product == null)
+            {
+                return;
+            }
             cview.ItemsSource = _product;
 
             foreach (ProductDet p in _product.Where(c => c.PRD_CODE.ToUpper().Equals(prd_code.ToUpper())).ToList())
@@ -471,7 +475,7 @@ namespace PelmeLin
                 }
                 catch (Exception)
                 {
-                    
+                    DependencyService.Get<IMessage>().ShortAlert("Booking Failed. Please try again.");
                 }
 
             }
@@ -485,7 +489,7 @@ namespace PelmeLin
         async void Button_Clicked_3(System.Object sender, System.EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
-            if (string.IsNullOrWhiteSpace(qty.Text))
+            if (string.IsNullOrWhiteSpace(qty.Text) || !int.TryParse(qty.Text, out _))
             {
                 await DisplayAlert(App.pTitle, "Please enter Quantity.", "Ok");
                 qty.Focus();
@@ -529,29 +533,36 @@ namespace PelmeLin
             
             var url = "http://catalog-api.example/adhoc/ambikas//SaveCart.aspx?" + parameters;
 
-            string results = await _client.GetStringAsync(url);
-
-            var jsonResults = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(results);
-
-            byte result = byte.Parse(jsonResults[0]["result"].ToString());
-
-            switch (result)
+            try
             {
-                case 0:
-                    DependencyService.Get<IMessage>().ShortAlert("Invalid User. Please check your subscription!");
-                    break;
+                string results = await _client.GetStringAsync(url);
 
-                case 1:
-                    DependencyService.Get<IMessage>().ShortAlert("Booking Done Successfully!");
-                    break;
+                var jsonResults = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(results);
 
-                case 2:
-                    DependencyService.Get<IMessage>().ShortAlert("Item already exists in the cart. Kindly go to your cart and modify the quantity instead.");
-                    break;
+                byte result = byte.Parse(jsonResults[0]["result"].ToString());
 
-                default:
-                    DependencyService.Get<IMessage>().ShortAlert("Booking Failed. Please try again.");
-                    break;
+                switch (result)
+                {
+                    case 0:
+                        DependencyService.Get<IMessage>().ShortAlert("Invalid User. Please check your subscription!");
+                        break;
+
+                    case 1:
+                        DependencyService.Get<IMessage>().ShortAlert("Booking Done Successfully!");
+                        break;
+
+                    case 2:
+                        DependencyService.Get<IMessage>().ShortAlert("Item already exists in the cart. Kindly go to your cart and modify the quantity instead.");
+                        break;
+
+                    default:
+                        DependencyService.Get<IMessage>().ShortAlert("Booking Failed. Please try again.");
+                        break;
+                }
+            }
+            catch (Exception)
+            {
+                DependencyService.Get<IMessage>().ShortAlert("Booking Failed. Please try again.");
             }
             GetCart();
             ((Button)sender).IsEnabled = true;

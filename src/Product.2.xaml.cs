@@ -113,6 +113,7 @@ namespace PelmeLin
             }
             catch (Exception)
             {
+                DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;
@@ -205,6 +206,7 @@ namespace PelmeLin
             }
             catch (Exception)
             {
+                DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;

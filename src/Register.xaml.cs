@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PelmeLin.CustomControl;
 using Newtonsoft.Json;
 using System.Net.Http;
@@ -71,7 +72,7 @@ namespace PelmeLin
                 DisplayAlert(App.pTitle, "Please enter Mobile No.", "Ok");
                 chki = true;
             }
-            else if (mobno.Text.Substring(0, 1) == "0" || mobno.Text.Substring(0, 1) == "+" || mobno.Text.Length <= 9)
+            else if (mobno.Text.Substring(0, 1) == "0" || mobno.Text.Substring(0, 1) == "+" || mobno.Text.Length <= 9 || !mobno.Text.All(char.IsDigit))
             {
                 DisplayAlert(App.pTitle, "Please enter a valid 10 digit Mobile No. It should not start with 0 or + ", "Ok");
                 chki = true;
@@ -103,10 +104,18 @@ namespace PelmeLin
             uri += "&gstin=" + System.Web.HttpUtility.UrlEncode(gstin.Text);
             uri += "&app_otp=1";
 
-            var response1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//Register.aspx?" + uri);
-            activityIndicator.IsRunning = false;
-            var rDetails = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response1);
-            ChkStatus(rDetails);
+            try
+            {
+                var response1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//Register.aspx?" + uri);
+                activityIndicator.IsRunning = false;
+                var rDetails = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response1);
+                ChkStatus(rDetails);
+            }
+            catch
+            {
+                activityIndicator.IsRunning = false;
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
+            }
         }
         #endregion
 
@@ -210,43 +219,50 @@ namespace PelmeLin
         private async void ChkOTP_Clicked(object sender, EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
-            var response1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//ChkOtp.aspx?unid=" + App.pDeviceId + "&otp=" + otp.Text);
-
-            var rDetails = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response1);
-            byte result = byte.Parse(rDetails[0]["result"].ToString());
-
-            if (result == 1)
+            try
             {
-                register.IsVisible = false;
-                otpChk.IsVisible = false;
-                message.IsVisible = true;
+                var response1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//ChkOtp.aspx?unid=" + App.pDeviceId + "&otp=" + otp.Text);
 
-                Title = App.pTitle;
-                title1.Text = App.pTitle;
+                var rDetails = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response1);
+                byte result = byte.Parse(rDetails[0]["result"].ToString());
 
-                lblmsg.Text = rDetails[0]["message"].ToString();
+                if (result == 1)
+                {
+                    register.IsVisible = false;
+                    otpChk.IsVisible = false;
+                    message.IsVisible = true;
 
-                chkappr.IsVisible = true;
-            }
-            else if (result == 2 || result == 0)
-            {
-                if (result == 2)
-                    await DisplayAlert(App.pTitle, "OTP Expired.Please click on Resend for New OTP.", "Ok");
+                    Title = App.pTitle;
+                    title1.Text = App.pTitle;
+
+                    lblmsg.Text = rDetails[0]["message"].ToString();
+
+                    chkappr.IsVisible = true;
+                }
+                else if (result == 2 || result == 0)
+                {
+                    if (result == 2)
+                        await DisplayAlert(App.pTitle, "OTP Expired.Please click on Resend for New OTP.", "Ok");
+                    else
+                        await DisplayAlert(App.pTitle, "Invalid OTP.", "Ok");
+
+                    register.IsVisible = false;
+                    otpChk.IsVisible = true;
+                    message.IsVisible = false;
+
+                    otp.Focus();
+
+                }
                 else
-                    await DisplayAlert(App.pTitle, "Invalid OTP.", "Ok");
-
-                register.IsVisible = false;
-                otpChk.IsVisible = true;
-                message.IsVisible = false;
-
-                otp.Focus();
-
+                {
+                    register.IsVisible = false;
+                    otpChk.IsVisible = true;
+                    message.IsVisible = false;
+                }
             }
-            else
+            catch
             {
-                register.IsVisible = false;
-                otpChk.IsVisible = true;
-                message.IsVisible = false;
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
 
             ((Button)sender).IsEnabled = true;
@@ -257,29 +273,36 @@ namespace PelmeLin
         private async void Resend_Clicked(object sender, EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
-            var result1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//ResendOtp.aspx?unid=" + App.pDeviceId);
-
-            var response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result1);
-            byte result = byte.Parse(response[0]["result"].ToString());
-
-            if (result == 1)
+            try
             {
-                await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
+                var result1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//ResendOtp.aspx?unid=" + App.pDeviceId);
 
-                OtpOption(response[0]["otptext"].ToString(), short.Parse(response[0]["otpexpiry"].ToString()));
+                var response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result1);
+                byte result = byte.Parse(response[0]["result"].ToString());
+
+                if (result == 1)
+                {
+                    await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
+
+                    OtpOption(response[0]["otptext"].ToString(), short.Parse(response[0]["otpexpiry"].ToString()));
+                }
+                else if (result == 2)
+                {
+                    register.IsVisible = false;
+                    otpChk.IsVisible = true;
+                    otp.Focus();
+                    message.IsVisible = false;
+                }
+                else
+                {
+                    register.IsVisible = false;
+                    otpChk.IsVisible = false;
+                    message.IsVisible = true;
+                }
             }
-            else if (result == 2)
+            catch
             {
-                register.IsVisible = false;
-                otpChk.IsVisible = true;
-                otp.Focus();
-                message.IsVisible = false;
-            }
-            else
-            {
-                register.IsVisible = false;
-                otpChk.IsVisible = false;
-                message.IsVisible = true;
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
 
             ((Button)sender).IsEnabled = true;
@@ -313,7 +336,7 @@ namespace PelmeLin
             }
             else
             {
-                await Task.Run(async () =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     Application.Current.MainPage = new NavigationPage(new NetConnection());
                 });
@@ -353,7 +376,7 @@ namespace PelmeLin
             }
             else
             {
-                await Task.Run(async () =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     Application.Current.MainPage = new NavigationPage(new NetConnection());
                 });

@@ -95,6 +95,8 @@ namespace PelmeLin
             {
                 popup.IsVisible = false;
                 activityIndicator.IsRunning = false;
+                lstProduct.IsVisible = false;
+                await DisplayAlert(App.pTitle, "Please try again later", "Ok");
             }
         }
         async void Cart_Clicked(object sender, EventArgs e)

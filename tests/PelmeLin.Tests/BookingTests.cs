@@ -47,6 +47,9 @@ namespace PelmeLin.Tests
             Assert.Contains("toast: Enter Quantity in Multiple of 6", s);
             Assert.Contains("qty: Entry \"8\"", s);
             Assert.Contains("\"CNT\":0", rig.Get("getCart.aspx?unid=phone1"));
+
+            rig.Reachable(false); // the request fails
+            Assert.Contains("toast: Booking Failed. Please try again.", rig.Do("type qty 12", "tap Save"));
             Assert.Empty(rig.Crashes);
         }
 

@@ -16,6 +16,7 @@ namespace PelmeLin.Tests
             Assert.Equal("₹250.00 Cr", App.ConvertText("N", 250m, "DbCr"));
             Assert.Equal("₹250.00 Db", App.ConvertText("N", -250m, "DbCr"));
             Assert.Equal("₹0.00 Db", App.ConvertText("N", 0m, "DbCr"));
+            Assert.Equal("₹1,250.00 Db", App.ConvertText("N", "-1250", "DbCr"));
             Assert.Equal("1,23,457", App.ConvertText("N", 123456.7m, "Num0"));
             Assert.Equal("12.35", App.ConvertText("N", 12.345m, ""));
             Assert.Equal("", App.ConvertText("X", 1m, "Amt"));

@@ -140,6 +140,9 @@ namespace PelmeLin.Tests
             Assert.Single(uploaded);
             Assert.Equal("1002.jpg", Path.GetFileName(uploaded[0])); // named after the second order's number
             Assert.Equal(Jpeg, File.ReadAllBytes(uploaded[0]));
+
+            rig.Reachable(false);
+            Assert.Contains("toast: Details not saved", rig.Do("tap Save Order"));
             Assert.Empty(rig.Crashes);
         }
     }

@@ -91,6 +91,17 @@ namespace PelmeLin.Tests
             s = rig.Start("pend");
             Assert.Contains("page: Register \"OTP\"", s);
             Assert.Contains("otphead: \"Enter OTP sent to 91xxxxxx80\"", s);
+
+            // With the server out of reach, checking or resending the OTP and registering say so.
+            rig.Reachable(false);
+            Assert.Contains("alert: MAD | Please try again later", rig.Do("type otp 123456", "tap Ok"));
+            Assert.DoesNotContain("[Button Ok] disabled", rig.Do("answer Ok"));
+            rig.Until("resend: [Button Resend OTP]" + Environment.NewLine);
+            Assert.Contains("alert: MAD | Please try again later", rig.Do("tap resend"));
+            rig.Reachable(true);
+            rig.Start("down");
+            rig.Reachable(false);
+            Assert.Contains("alert: MAD | Please try again later", rig.Do("type mobno 9876543210", "type username Asha", "tap Register"));
             Assert.Empty(rig.Crashes);
         }
     }

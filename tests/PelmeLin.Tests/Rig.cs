@@ -117,6 +117,12 @@ namespace PelmeLin.Tests
             return id;
         }
 
+        /// <summary>
+        /// Cuts the app off from the server (its requests fail as with no network) or joins it again. An
+        /// HttpClient keeps the proxy of its first request: a page's own client fails only if that one does.
+        /// </summary>
+        public void Reachable(bool yes) => HttpClient.DefaultProxy = new WebProxy(yes ? Url : "http://127.0.0.1:" + FreePort());
+
         /// <summary>The server's answer to a page, e.g. "getCart.aspx?unid=phone1".</summary>
         public string Get(string page) => http.GetStringAsync(Url + "/adhoc/store/" + page).GetAwaiter().GetResult();
 

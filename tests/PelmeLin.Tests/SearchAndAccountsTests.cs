@@ -22,6 +22,12 @@ namespace PelmeLin.Tests
             Assert.Contains("lstProduct: list (3 rows)", s);
             Assert.Contains("\"Sub Category : Pressure Cookers\"", s);
             Assert.Contains("page: PDetail \"Aluminium Pressure Cooker 5 L\"", rig.Do("row 2"));
+
+            rig.Do("tap back.png");
+            rig.Reachable(false); // a failed search shows no earlier results
+            s = rig.Do("type searchText steel", "tap Search");
+            Assert.Contains("alert: MAD | Please try again later", s);
+            Assert.DoesNotContain("\"Products\"", s);
             Assert.Empty(rig.Crashes);
         }
 
@@ -46,6 +52,10 @@ namespace PelmeLin.Tests
             rig.Do("tap Call Now");
             Assert.Contains("opened dialer: 9822011224", rig.Do("answer 9822011224"));
             Assert.Contains("opened browser: https://www.shreehome.example", rig.Do("tap web"));
+
+            rig.Do("tap back.png");
+            rig.Reachable(false);
+            Assert.Contains("alert: MAD | Please try again later", rig.Do("row 1"));
             Assert.Empty(rig.Crashes);
         }
     }
