@@ -152,12 +152,12 @@ namespace PelmeLin
 
             var moreButton = CreateActionButton("More Details");
             Grid.SetColumn(moreButton, 0);
-            moreButton.Clicked += Button_Clicked;
+            moreButton.Clicked += MoreDetails_Clicked;
             buttons.Children.Add(moreButton);
 
             var bookButton = CreateActionButton("Book Now");
             Grid.SetColumn(bookButton, 1);
-            bookButton.Clicked += Button_Clicked_2;
+            bookButton.Clicked += BookNow_Clicked;
             buttons.Children.Add(bookButton);
 
             return new StackLayout

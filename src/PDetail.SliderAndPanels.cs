@@ -38,13 +38,13 @@ namespace PelmeLin
                 };
                 image.SetBinding(CachedImage.SourceProperty, "PRD_IMG");
                 var tap = new TapGestureRecognizer();
-                tap.Tapped += TapGestureRecognizer_Tapped;
+                tap.Tapped += Slide_Tapped;
                 image.GestureRecognizers.Add(tap);
                 return new ViewCell { View = image };
             });
         }
 
-        void OnTap(object sender, System.EventArgs e)
+        void ProductName_Tapped(object sender, System.EventArgs e)
         {
             specification.IsVisible = true;
             return;
@@ -55,12 +55,12 @@ namespace PelmeLin
             booking.IsVisible = false;
         }
 
-        void dview(object sender, EventArgs e)
+        void CloseSpecification_Clicked(object sender, EventArgs e)
         {
             specification.IsVisible = false;
         }
 
-        void comp(object sender, EventArgs e)
+        void AddToCart_Clicked(object sender, EventArgs e)
         {
             int nqty = 0;
             int.TryParse(qty.Text, out nqty);

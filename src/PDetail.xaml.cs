@@ -31,7 +31,7 @@ namespace PelmeLin
         {
             InitializeComponent();
             cview.ItemTemplate = new DataTemplate(LoadProductTemplate);
-            cview1.ItemTemplate = SliderTemplate();
+            slider.ItemTemplate = SliderTemplate();
         }
         public PDetail(string code, string name) : this()
         {
@@ -175,12 +175,12 @@ namespace PelmeLin
 
         private void Cview_ItemAppearing(CardsView view, ItemAppearingEventArgs e)
         {
-            cview1.ItemsSource = null;
+            slider.ItemsSource = null;
             ProductDet details=  e.Item as ProductDet;
             Title = details.PRD_NAME;
             title1.Text = details.PRD_NAME;
             view.ForceLayout();
-            cview1.ItemsSource = details.PIMG;
+            slider.ItemsSource = details.PIMG;
             App.pKey = details.PRD_CODE;
 
             if (cType =="N")
@@ -215,7 +215,7 @@ namespace PelmeLin
 
         }
 
-        void Button_Clicked(System.Object sender, System.EventArgs e)
+        void MoreDetails_Clicked(System.Object sender, System.EventArgs e)
         {
             specification.IsVisible = true;
             phead.Text = "";
@@ -382,7 +382,7 @@ namespace PelmeLin
 
         }
 
-        void Button_Clicked_1(System.Object sender, System.EventArgs e)
+        void Close_Clicked(System.Object sender, System.EventArgs e)
         {
             specification.IsVisible = false;
             booking.IsVisible = false;
@@ -410,7 +410,7 @@ namespace PelmeLin
             return base.OnBackButtonPressed();
         }
 
-        async void Button_Clicked_2(System.Object sender, System.EventArgs e)
+        async void BookNow_Clicked(System.Object sender, System.EventArgs e)
         {
             if (App.ChkConnection())
             {
@@ -486,7 +486,7 @@ namespace PelmeLin
 
         }
 
-        async void Button_Clicked_3(System.Object sender, System.EventArgs e)
+        async void Save_Clicked(System.Object sender, System.EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
             if (string.IsNullOrWhiteSpace(qty.Text) || !int.TryParse(qty.Text, out _))
@@ -499,21 +499,21 @@ namespace PelmeLin
 
             int nqty = 0;
             int.TryParse(qty.Text, out nqty);
-            int moqqq = 0;
-            int.TryParse(moq.Text, out moqqq);
+            int nmoq = 0;
+            int.TryParse(moq.Text, out nmoq);
 
-            if (nqty < moqqq )
+            if (nqty < nmoq )
             {
                 DependencyService.Get<IMessage>().ShortAlert("Minimum order quantity for this product is " + moq.Text + ". Please add more quantity");
                 ((Button)sender).IsEnabled = true;
                 return;
             }
 
-            if (moqqq != 0 )
+            if (nmoq != 0 )
             {
-                if (nqty % moqqq != 0)
+                if (nqty % nmoq != 0)
                 {
-                    DependencyService.Get<IMessage>().ShortAlert("Enter Quantity in Multiple of " + moqqq.ToString());
+                    DependencyService.Get<IMessage>().ShortAlert("Enter Quantity in Multiple of " + nmoq.ToString());
                     ((Button)sender).IsEnabled = true;
                     return;
                 }
@@ -587,15 +587,15 @@ namespace PelmeLin
             amt.Text = "= ₹ " + c.ToString("0.00");
         }
 
-        private async void TapGestureRecognizer_Tapped(System.Object sender, System.EventArgs e)
+        private async void Slide_Tapped(System.Object sender, System.EventArgs e)
         {
-            int cit = cview1.SelectedIndex;
+            int slide = slider.SelectedIndex;
             ProductDet details = _product.ElementAt((int)cview.SelectedIndex);
             List<PrdImg> _prd = new List<PrdImg>();
             string imagename = "";
             string pcode = "";
             pcode = details.PRD_CODE;
-            switch (cit)
+            switch (slide)
             {
                 case 1:
                     imagename = details.IMG1;
@@ -677,7 +677,7 @@ namespace PelmeLin
             
         }
 
-        private void Cview1_UserInteracted(CardsView view, UserInteractedEventArgs args)
+        private void Slider_UserInteracted(CardsView view, UserInteractedEventArgs args)
         {
             UserInteractedStatus userInteractedStatus = args.Status;
         }

@@ -108,7 +108,7 @@ namespace PelmeLin
                 FontFamily = (string)Application.Current.Resources["NormalFont"],
                 Padding = new Thickness(10)
             };
-            searchButton.Clicked += Button_Clicked;
+            searchButton.Clicked += Search_Clicked;
             StackLayout searchLayout = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,

@@ -48,7 +48,7 @@ namespace PelmeLin
             {
             }
         }
-        async void Button_Clicked(object sender, EventArgs e)
+        async void Search_Clicked(object sender, EventArgs e)
         {
             try
             {

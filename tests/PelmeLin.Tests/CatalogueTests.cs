@@ -125,7 +125,7 @@ namespace PelmeLin.Tests
             var s = rig.Do("row 1", "row 1", "row 1", "row 1");
             Assert.Contains("page: PDetail \"Aluminium Pressure Cooker 3 L\"", s);
             Assert.Contains("cview: cards 1/2", s);
-            Assert.Contains("cview1: cards 1/4", s);
+            Assert.Contains("slider: cards 1/4", s);
 
             s = rig.Do("swipe 2 cview");
             Assert.Contains("bar: title1: \"Aluminium Pressure Cooker 5 L\"", s);
@@ -139,7 +139,7 @@ namespace PelmeLin.Tests
             Assert.Contains("opened launcher: https://www.youtube.com/watch?v=aBcD123xYz0", rig.Do("tap pyoutube"));
             Assert.DoesNotContain("pprd_code:", rig.Do("tap Close"));
 
-            s = rig.Do("swipe 2 cview1", "tap P101_1.jpg");
+            s = rig.Do("swipe 2 slider", "tap P101_1.jpg");
             Assert.Contains("page: ProductImg \"Aluminium Pressure Cooker 3 L\"", s);
             Assert.Contains("img: [Image http://shop.example/adhoc/images/prd/P101_1.jpg]", s);
             Assert.Empty(rig.Crashes);
