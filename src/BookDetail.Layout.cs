@@ -185,7 +185,7 @@ namespace PelmeLin
                 Footer = ""
             };
             var bookTemplate = new DataTemplate();
-            var bookTemplateLoader = new aa
+            var bookTemplateLoader = new BookItemTemplate
             {
                 parentValues = new object[] { bookTemplate, lstBook, mainLayout, rootLayout, this },
                 root = this

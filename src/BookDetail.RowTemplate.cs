@@ -11,14 +11,14 @@ namespace PelmeLin
         /// Loader of lstBook's row template: each order line is built in code, and gets its values
         /// only through bindings on the row's item.
         /// </summary>
-        private sealed class aa
+        private sealed class BookItemTemplate
         {
             internal object[] parentValues;
             internal BookDetail root;
 
             internal object LoadDataTemplate()
             {
-                Label IMAGENO = new Label()
+                Label SER_NO = new Label()
                 {
                     TextColor = Color.White,
                     BackgroundColor = (Color)Application.Current.Resources["titleColor"],
@@ -29,12 +29,12 @@ namespace PelmeLin
 
                 // The badge text is two spans so the fixed caption and the bound serial number can
                 // share one label while keeping one bold font.
-                IMAGENO.FormattedText = new FormattedString();
-                IMAGENO.FormattedText.Spans.Add(new Span { Text = "     Sr. No.: ", FontFamily = (string)Application.Current.Resources["BoldFont"] });
-                IMAGENO.FormattedText.Spans.Add(new Span { FontFamily = (string)Application.Current.Resources["BoldFont"] });
+                SER_NO.FormattedText = new FormattedString();
+                SER_NO.FormattedText.Spans.Add(new Span { Text = "     Sr. No.: ", FontFamily = (string)Application.Current.Resources["BoldFont"] });
+                SER_NO.FormattedText.Spans.Add(new Span { FontFamily = (string)Application.Current.Resources["BoldFont"] });
                 // Spans[1] is the second span added just above; reordering the Add calls would
                 // bind SER_NO onto the caption instead.
-                IMAGENO.FormattedText.Spans[1].SetBinding(Span.TextProperty, new Binding("SER_NO"));
+                SER_NO.FormattedText.Spans[1].SetBinding(Span.TextProperty, new Binding("SER_NO"));
 
                 Frame frame = new Frame {
                     IsClippedToBounds=false,
@@ -45,7 +45,7 @@ namespace PelmeLin
                     OutlineColor= (Color)Application.Current.Resources["titleColor3"],
                     Padding= 5,
                     Margin = new Thickness(10),
-                    Content=IMAGENO,
+                    Content=SER_NO,
                 };
                 // The negative top-left margin pulls the badge frame up and left so it overlaps
                 // the rounded corner of the outer row frame; IsClippedToBounds on the badge frame
@@ -62,7 +62,7 @@ namespace PelmeLin
                 // Fixed 75x75 request with AspectFit keeps rows the same width on the image side
                 // whatever the source size; DownsampleToViewSize decodes to that size, and cached
                 // files are kept for 100 days.
-                CachedImage chekstimg = new CachedImage()
+                CachedImage image = new CachedImage()
                 {
                     WidthRequest = 75,
                     HeightRequest = 75,
@@ -75,11 +75,11 @@ namespace PelmeLin
                     BitmapOptimizations = false,
                     CacheDuration = TimeSpan.FromDays(100)
                 };
-                chekstimg.SetBinding(CachedImage.SourceProperty, "IMAGENAME");
+                image.SetBinding(CachedImage.SourceProperty, "IMAGENAME");
                 // Image visibility comes from PRDSTATUS, not IMAGENAME, through the shared
                 // "stringNull" converter with parameter "N1"; the converter's handling of that
                 // parameter decides when the image is hidden.
-                chekstimg.SetBinding(IsVisibleProperty, new Binding("PRDSTATUS", converter: (Application.Current.Resources["stringNull"] as IValueConverter), converterParameter: "N1"));
+                image.SetBinding(IsVisibleProperty, new Binding("PRDSTATUS", converter: (Application.Current.Resources["stringNull"] as IValueConverter), converterParameter: "N1"));
 
                 Label PRD_NAME = new Label
                 {
@@ -223,7 +223,7 @@ namespace PelmeLin
                     Padding = new Thickness(3),
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Children = {
-                            chekstimg,
+                            image,
                             stkdetail,
                         },
                     Spacing = 1

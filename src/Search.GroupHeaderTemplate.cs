@@ -7,29 +7,29 @@ namespace PelmeLin
 {
 	public partial class Search : ContentPage
 	{
-		public DataTemplate LoadDataTemplate()
+		public DataTemplate LoadGroupHeaderTemplate()
 		{
 			// instantiates and styles controls
 			// binds them to item values
 			// returns complete datatemplate
 			return new DataTemplate(() =>
 			{
-				Label l = new Label
+				Label heading = new Label
 				{
 					FontFamily = (string)Application.Current.Resources["BoldFont"],
 					MaxLines = 2
 				};
-				l.SetValue(Grid.ColumnProperty, 1);
+				heading.SetValue(Grid.ColumnProperty, 1);
 				// Resolved against each row's item; an item without Heading leaves the text empty.
-				l.SetBinding(Label.TextProperty, new Binding("Heading"));
-				l.SetValue(Label.FontProperty, Font.SystemFontOfSize(18));
-				l.SetValue(Label.FontAttributesProperty, FontAttributes.Bold);
-				l.SetValue(Label.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-				l.SetValue(Label.VerticalOptionsProperty, LayoutOptions.Center);
-				l.SetValue(Label.HorizontalTextAlignmentProperty, TextAlignment.Center);
-				l.SetValue(Label.VerticalTextAlignmentProperty, TextAlignment.Center);
-				l.SetValue(Label.MarginProperty, new Thickness(5, 0, 0, 5));
-				l.SetValue(Label.TextColorProperty, Color.White);
+				heading.SetBinding(Label.TextProperty, new Binding("Heading"));
+				heading.SetValue(Label.FontProperty, Font.SystemFontOfSize(18));
+				heading.SetValue(Label.FontAttributesProperty, FontAttributes.Bold);
+				heading.SetValue(Label.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+				heading.SetValue(Label.VerticalOptionsProperty, LayoutOptions.Center);
+				heading.SetValue(Label.HorizontalTextAlignmentProperty, TextAlignment.Center);
+				heading.SetValue(Label.VerticalTextAlignmentProperty, TextAlignment.Center);
+				heading.SetValue(Label.MarginProperty, new Thickness(5, 0, 0, 5));
+				heading.SetValue(Label.TextColorProperty, Color.White);
 				Frame frame = new Frame();
 				// Clipping keeps the label inside the 20-unit rounded corners.
 				frame.SetValue(Frame.IsClippedToBoundsProperty, true);
@@ -38,7 +38,7 @@ namespace PelmeLin
 				// A missing resource key here, or for BoldFont or GrayColor, throws when a row is
 				// built.
 				frame.SetValue(Frame.BackgroundColorProperty, (Color)Application.Current.Resources["titleColor6"]);
-				frame.SetValue(Frame.CornerRadiusProperty, (float)(20.0));
+				frame.SetValue(Frame.CornerRadiusProperty, 20f);
 				frame.SetValue(Frame.HeightRequestProperty, 30.0);
 				frame.SetValue(Frame.OutlineColorProperty, (Color)new OnPlatform<Color>
 				{
@@ -50,7 +50,7 @@ namespace PelmeLin
 					Android = new Thickness(5),
 					iOS = new Thickness(5)
 				});
-				frame.Content = l;
+				frame.Content = heading;
 				return new ViewCell { View = frame };
 			});
 		}

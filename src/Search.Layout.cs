@@ -125,7 +125,7 @@ namespace PelmeLin
                 Footer = "",
                 SeparatorColor = (Color)Application.Current.Resources["titleColor3"],
                 IsGroupingEnabled = true,
-                GroupHeaderTemplate = LoadDataTemplate(),
+                GroupHeaderTemplate = LoadGroupHeaderTemplate(),
                 ItemTemplate = CreateProductTemplate()
             };
             lstProduct.ItemTapped += LstProduct_ItemTapped;
@@ -197,7 +197,7 @@ namespace PelmeLin
             // Clears the results when the page is left, so coming back from details shows an empty
             // list until the user searches again.
             lstProduct.ItemsSource = null;
-            ((ListView)lstProduct).SelectedItem = null;
+            lstProduct.SelectedItem = null;
             base.OnDisappearing();
         }
     }

@@ -32,8 +32,8 @@ namespace PelmeLin
                 string param;
                 param = "unid=" + App.pDeviceId;
                 var response = await _client.GetStringAsync("http://store-api.example/adhoc/shop/getCart.aspx?" + param);
-                var _emprec = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
-                int count = short.Parse(_emprec[0]["CNT"].ToString());
+                var records = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
+                int count = short.Parse(records[0]["CNT"].ToString());
                 cart.Text = count.ToString();
                 if (count==0)
                 {
@@ -65,21 +65,21 @@ namespace PelmeLin
                 param = "unid=" + App.pDeviceId;
                 param = param + "&cnd=" + HttpUtility.UrlEncode(searchText.Text);
                 var response = await _client.GetStringAsync("http://store-api.example/adhoc/shop/Miscsearch.aspx?" + param);
-                var _emp = JsonConvert.DeserializeObject<List<ProductDet>>(response);
-                if (_emp.LongCount() != 0)
+                var products = JsonConvert.DeserializeObject<List<ProductDet>>(response);
+                if (products.LongCount() != 0)
                 {
-                    List<ProductDetGrp> _Pres = new List<ProductDetGrp>();
-                    if (_emp.Count != 0)
+                    List<ProductDetGrp> groups = new List<ProductDetGrp>();
+                    if (products.Count != 0)
                     {
-                        ProductDetGrp _PreGrp = new ProductDetGrp();
-                        _PreGrp.Heading = "Products";
-                        foreach (var item in _emp)
+                        ProductDetGrp group = new ProductDetGrp();
+                        group.Heading = "Products";
+                        foreach (var item in products)
                         {
-                            _PreGrp.Add(item);
+                            group.Add(item);
                         }
-                        _Pres.Add(_PreGrp);
+                        groups.Add(group);
                     }
-                    lstProduct.ItemsSource = _Pres;
+                    lstProduct.ItemsSource = groups;
                     lstProduct.IsVisible = true;
                     nodet.IsVisible = false;
                 }
@@ -110,9 +110,9 @@ namespace PelmeLin
         {
             if (isTap) return;
             isTap = true;
-            var _lst = e.Item as ProductDet;
-            var __emp = lstProduct.ItemsSource as List<ProductDetGrp>;
-            await Navigation.PushModalAsync(new NavigationPage(new PDetail(_lst.PRD_CODE, _lst.PRD_NAME, __emp.ElementAt(0).detail.ToList(), true, "M")), false);
+            var product = e.Item as ProductDet;
+            var groups = lstProduct.ItemsSource as List<ProductDetGrp>;
+            await Navigation.PushModalAsync(new NavigationPage(new PDetail(product.PRD_CODE, product.PRD_NAME, groups.ElementAt(0).detail.ToList(), true, "M")), false);
             isTap = false;
         }
         protected override bool OnBackButtonPressed()
