@@ -167,8 +167,8 @@ namespace PelmeLin
                         if (pendingcart.favoriles.Count() > 0)
                         {
                             pendingcart.favoriles.Remove(_prod);
-                            string employeesJson = Newtonsoft.Json.JsonConvert.SerializeObject(pendingcart);
-                            _db.savePendingCart(employeesJson);
+                            string cartJson = Newtonsoft.Json.JsonConvert.SerializeObject(pendingcart);
+                            _db.savePendingCart(cartJson);
                             RefreshData();
                         }
                     }
@@ -182,7 +182,7 @@ namespace PelmeLin
             if (answer == true)
             {
                 // Clears the stored cart, so the refresh below falls back to the placeholder row.
-                _db._DeleteCustomer();
+                _db.deletePendingCart();
                 RefreshData();
             }
         }
@@ -198,12 +198,8 @@ namespace PelmeLin
                 pendingcart pendingCart = Newtonsoft.Json.JsonConvert.DeserializeObject<pendingcart>(_db.pendingCart());
                 if (pendingCart != null && pendingCart.favoriles.Count > 0)
                 {
-                    // The loop runs once, so CartOrder is opened one time.
-                    for (int i = 0; i < 1; i++)
-                    {
-                        var page = new CartOrder();
-                        Navigation.PushModalAsync(page);
-                    }
+                    var page = new CartOrder();
+                    Navigation.PushModalAsync(page);
                 }
                 else
                 {
@@ -250,7 +246,7 @@ namespace PelmeLin
                 }
             };
 
-            var btnTile2 = new Button
+            var editButton = new Button
             {
                 Text = "Edit",
                 BackgroundColor = Color.Transparent,
@@ -260,29 +256,29 @@ namespace PelmeLin
                 BorderColor = (Color)Application.Current.Resources["titleColor"],
                 BorderWidth = 1
             };
-            Grid.SetColumn(btnTile2, 0);
-            btnTile2.SetBinding(Button.CommandParameterProperty, new Binding("."));
+            Grid.SetColumn(editButton, 0);
+            editButton.SetBinding(Button.CommandParameterProperty, new Binding("."));
             // Edit and the image are shown depending on PRDSTATUS, as decided by the "stringNull"
             // converter with "N".
-            btnTile2.SetBinding(VisualElement.IsVisibleProperty, new Binding("PRDSTATUS", converter: (Application.Current.Resources["stringNull"] as IValueConverter), converterParameter: "N"));
-            btnTile2.Clicked += OnMore;
+            editButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("PRDSTATUS", converter: (Application.Current.Resources["stringNull"] as IValueConverter), converterParameter: "N"));
+            editButton.Clicked += OnMore;
 
-            var btnTile3 = new Button
+            var removeButton = new Button
             {
                 Text = "Remove",
                 BackgroundColor = Color.Transparent,
-                TextColor = new Color(0.8627451062202454, 0.0784313753247261, 0.23529411852359772, 1),
+                TextColor = Color.Crimson,
                 CornerRadius = 20,
                 FontFamily = (string)Application.Current.Resources["NormalFont"],
                 BorderWidth = 1,
-                BorderColor = new Color(0.8627451062202454, 0.0784313753247261, 0.23529411852359772, 1)
+                BorderColor = Color.Crimson
             };
-            Grid.SetColumn(btnTile3, 1);
-            btnTile3.Clicked += OnRemove;
-            btnTile3.SetBinding(Button.CommandParameterProperty, new Binding("."));
+            Grid.SetColumn(removeButton, 1);
+            removeButton.Clicked += OnRemove;
+            removeButton.SetBinding(Button.CommandParameterProperty, new Binding("."));
 
-            grid.Children.Add(btnTile2);
-            grid.Children.Add(btnTile3);
+            grid.Children.Add(editButton);
+            grid.Children.Add(removeButton);
 
             var imageContent = new CachedImage
             {
@@ -359,7 +355,7 @@ namespace PelmeLin
                 BackgroundColor = Color.Transparent,
                 CornerRadius = 20,
                 OutlineColor = (Color)Application.Current.Resources["titleColor3"],
-                Margin = new Thickness(Device.RuntimePlatform == Device.Android ? 5 : 5)
+                Margin = new Thickness(5)
             };
 
             frm.Content = stackContent;

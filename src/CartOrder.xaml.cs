@@ -77,7 +77,7 @@ namespace PelmeLin
             ((Button)sender).IsEnabled = true;
             if (left.Count == 0)
             {
-                _db._DeleteCustomer();
+                _db.deletePendingCart();
                 DependencyService.Get<IMessage>().ShortAlert("Order sent successfully!");
                 OnCancel(sender, e);
             }

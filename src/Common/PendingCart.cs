@@ -53,7 +53,7 @@ namespace PelmeLin.Common
             Application.Current.SavePropertiesAsync();
         }
 
-        public void _DeleteCustomer()
+        public void deletePendingCart()
         {
             Application.Current.Properties.Remove(key);
             Application.Current.SavePropertiesAsync();
