@@ -280,25 +280,25 @@ namespace PelmeLin
 
         void OnSave(object sender, EventArgs e)
         {
-            bool isValid = false;
+            bool isInvalid = false;
             if (String.IsNullOrWhiteSpace(mobno.Text))
             {
                 DisplayAlert(App.pTitle, "Please enter Mobile No.", "Ok");
-                isValid = true;
+                isInvalid = true;
             }
             else if (mobno.Text.Substring(0, 1) == "0" || mobno.Text.Substring(0, 1) == "+" || mobno.Text.Length <= 9 || !mobno.Text.All(char.IsDigit))
             {
                 DisplayAlert(App.pTitle, "Please enter a valid 10 digit Mobile No. It should not start with 0 or + ", "Ok");
-                isValid = true;
+                isInvalid = true;
             }
-            if (!isValid)
+            if (!isInvalid)
             {
                 if (!String.IsNullOrEmpty(email.Text))
                 {
                     string emailexp = email.Text;
                     try
                     {
-                        isValid = !System.Text.RegularExpressions.Regex.IsMatch(emailexp,
+                        isInvalid = !System.Text.RegularExpressions.Regex.IsMatch(emailexp,
                         @"^(?("")("".+?(?<!\\)""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))" +
                         @"(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-0-9a-z]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$",
                         System.Text.RegularExpressions.RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250));
@@ -306,31 +306,31 @@ namespace PelmeLin
                     }
                     catch (System.Text.RegularExpressions.RegexMatchTimeoutException)
                     {
-                        isValid = true;
+                        isInvalid = true;
                     }
-                    if (isValid)
+                    if (isInvalid)
                     {
                         DisplayAlert(App.pTitle, "Please enter a valid Email", "Ok");
-                        isValid = true;
+                        isInvalid = true;
                     }
                 }
             }
 
-            if (!isValid)
+            if (!isInvalid)
             {
 
                 if (string.IsNullOrWhiteSpace(compname.Text))
                 {
                     DisplayAlert(App.pTitle, "Please enter a valid Company Name.", "Ok");
-                    isValid = true;
+                    isInvalid = true;
                 }
                 else if (compname.Text.Length < 5)
                 {
                     DisplayAlert(App.pTitle, "Please enter a valid Company Name.", "Ok");
-                    isValid = true;
+                    isInvalid = true;
                 }
             }
-            if (!isValid)
+            if (!isInvalid)
             {
                 OnSaveUser();
             }

@@ -143,23 +143,23 @@ namespace PelmeLin
         }
         private void OnSave(Object sender, EventArgs e)
         {
-            bool b = false;
+            bool isInvalid = false;
             if (String.IsNullOrWhiteSpace(prd_name.Text))
             {
                 DisplayAlert(App.pTitle, "Please enter Product Name.", "Ok");
-                b = true;
+                isInvalid = true;
             }
-            if (!b)
+            if (!isInvalid)
             {
                 int qt = 0;
                 Int32.TryParse(qty.Text, out qt);
                 if (qt == 0)
                 {
                     DisplayAlert(App.pTitle, "Please enter Quantity.", "Ok");
-                    b = true;
+                    isInvalid = true;
                 }
             }
-            if (!b)
+            if (!isInvalid)
             {
                 OnSaveOrder();
             }

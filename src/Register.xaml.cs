@@ -66,24 +66,24 @@ namespace PelmeLin
             activityIndicator.IsEnabled = true;
             activityIndicator.IsRunning = true;
 
-            bool chki = false;
+            bool isInvalid = false;
             if (string.IsNullOrWhiteSpace(mobno.Text))
             {
                 DisplayAlert(App.pTitle, "Please enter Mobile No.", "Ok");
-                chki = true;
+                isInvalid = true;
             }
             else if (mobno.Text.Substring(0, 1) == "0" || mobno.Text.Substring(0, 1) == "+" || mobno.Text.Length <= 9 || !mobno.Text.All(char.IsDigit))
             {
                 DisplayAlert(App.pTitle, "Please enter a valid 10 digit Mobile No. It should not start with 0 or + ", "Ok");
-                chki = true;
+                isInvalid = true;
             }
-            if (!chki && string.IsNullOrEmpty(username.Text))
+            if (!isInvalid && string.IsNullOrEmpty(username.Text))
             {
                 DisplayAlert(App.pTitle, "Please enter Username", "Ok");
-                chki = true;
+                isInvalid = true;
             }
 
-            if (!chki)
+            if (!isInvalid)
                 OnRegister();
         }
 
