@@ -106,7 +106,7 @@ namespace PelmeLin
                 {
                     li = _party.ToList();
                 }
-                lstparty.ItemsSource = li.ToList<Reseller>();
+                lstparty.ItemsSource = li;
             }
             catch (Exception ex)
             {

@@ -55,8 +55,7 @@ namespace PelmeLin
 
                 var uri1 = "http://api.example/adhoc/shop/getCart.aspx?" + dtls;
                 var content = await oClient.GetStringAsync(uri1);
-                List<Dictionary<string, object>> cartDet = new List<Dictionary<string, object>>();
-                cartDet = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
+                List<Dictionary<string, object>> cartDet = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
 
                 int icount = short.Parse(cartDet[0]["CNT"].ToString());
                 cart.Text = icount.ToString();
@@ -90,8 +89,7 @@ namespace PelmeLin
 
                 var uri1 = "http://api.example/adhoc/shop/getBooking.aspx?" + dtls;
                 var content = await oClient.GetStringAsync(uri1);
-                List<OrderDet> bookDet = new List<OrderDet>();
-                bookDet = Newtonsoft.Json.JsonConvert.DeserializeObject<List<OrderDet>>(content);
+                List<OrderDet> bookDet = Newtonsoft.Json.JsonConvert.DeserializeObject<List<OrderDet>>(content);
 
                 if (bookDet.LongCount() > 0)
                 {
@@ -135,7 +133,7 @@ namespace PelmeLin
             if (isTap) { return; }  // Check Tap
             isTap = true;
             OrderDet  items = e.Item as OrderDet;
-            await Navigation.PushAsync(new BookDetail((int)items.ORDNO));
+            await Navigation.PushAsync(new BookDetail(items.ORDNO));
             isTap = false;
         }
 

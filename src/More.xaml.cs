@@ -17,7 +17,7 @@ namespace PelmeLin
         public More()
         {
             InitializeComponent();
-            version.Text = "Version : " + ((Device.RuntimePlatform == "Android") ? App.pAndroid_Version : App.piOS_Version);
+            version.Text = "Version : " + ((Device.RuntimePlatform == Device.Android) ? App.pAndroid_Version : App.piOS_Version);
         }
         protected override void OnAppearing()
         {
@@ -186,7 +186,7 @@ namespace PelmeLin
             if (isTap)
                 return true;
             isTap = true;
-            (((this.Parent as NavigationPage).Parent as TabbedPage) as Dashboard).ShowHome();
+            ((Parent as NavigationPage).Parent as Dashboard).ShowHome();
             isTap = false;
             return true;
         }

@@ -169,7 +169,6 @@ namespace PelmeLin
             Title = details.PRD_NAME;
             title1.Text = details.PRD_NAME;
             App.pKey = details.PRD_CODE;
-            App.pKey = details.PRD_CODE;
 
         }
 
@@ -232,7 +231,7 @@ namespace PelmeLin
             pmrp.Text = "";
             pdisc.Text = "";
             pyoutube.Text = "";
-            ProductDet p = _product.ElementAt((int)cview.SelectedIndex);
+            ProductDet p = _product.ElementAt(cview.SelectedIndex);
             phead.Text = p.PRD_NAME;
             pprd_code.Text = p.PRD_CODE;
             psubcatg.Text = p.SUBCATG;
@@ -416,7 +415,7 @@ namespace PelmeLin
             {
                 try
                 {
-                    ProductDet details = _product.ElementAt((int)cview.SelectedIndex);
+                    ProductDet details = _product.ElementAt(cview.SelectedIndex);
                     HttpClient _client = new HttpClient();
 
                     var parameters = "unid=" + App.pDeviceId + "&prd_code=" + details.PRD_CODE;
@@ -590,7 +589,7 @@ namespace PelmeLin
         private async void Slide_Tapped(System.Object sender, System.EventArgs e)
         {
             int slide = slider.SelectedIndex;
-            ProductDet details = _product.ElementAt((int)cview.SelectedIndex);
+            ProductDet details = _product.ElementAt(cview.SelectedIndex);
             List<PrdImg> _prd = new List<PrdImg>();
             string imagename = "";
             string pcode = "";

@@ -46,18 +46,16 @@ namespace PelmeLin
                     CornerRadius = 20f
                 };
                 // Both platforms use the same gray resource and the same margin of 5.
-                var outlineColor = new OnPlatform<Color>
+                frame.OutlineColor = new OnPlatform<Color>
                 {
                     Android = (Color)FindResource("GrayColor"),
                     iOS = (Color)FindResource("GrayColor")
                 };
-                frame.OutlineColor = outlineColor;
-                var frameMargin = new OnPlatform<Thickness>
+                frame.Margin = new OnPlatform<Thickness>
                 {
                     Android = new Thickness(5),
                     iOS = new Thickness(5)
                 };
-                frame.Margin = frameMargin;
 
                 var grid = new Grid
                 {

@@ -230,7 +230,7 @@ namespace PelmeLin
                     searchItem = _product.ToList();
                 }
                 // if newValue is empty then make sure your view is notified for clear text      
-                lstProduct.ItemsSource = searchItem.ToList();
+                lstProduct.ItemsSource = searchItem;
             }
             catch (Exception ex)
             {

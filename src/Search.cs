@@ -117,9 +117,7 @@ namespace PelmeLin
         }
         protected override bool OnBackButtonPressed()
         {
-            var d = (Parent as NavigationPage).Parent as TabbedPage;
-            var p = d as Dashboard;
-            p.ShowHome();
+            ((Parent as NavigationPage).Parent as Dashboard).ShowHome();
             return true;
         }
     }
