@@ -50,11 +50,11 @@ namespace PelmeLin
                 var response = await client.GetStringAsync("http://api.example/adhoc/ambikas/getCart.aspx?" + qry);
                 var RessJson = JsonConvert.DeserializeObject<List<Dictionary<string, Object>>>(response);
 
-                var _item = short.Parse(RessJson[0]["CNT"].ToString());
+                var count = short.Parse(RessJson[0]["CNT"].ToString());
 
-                cart.Text = _item.ToString();
+                cart.Text = count.ToString();
 
-                if (_item != 0)
+                if (count != 0)
                 {
                     fcart.IsVisible = true;
                 }

@@ -157,21 +157,21 @@ namespace PelmeLin
             try
             {
                 if (_groups == null) { return; }
-                var _cashGroups = new List<TablesGrp>();
+                var filteredGroups = new List<TablesGrp>();
                 if (!string.IsNullOrWhiteSpace(searchText))
                 {
                     foreach (var g in _groups)
                     {
                         var fg = new TablesGrp() { Heading = g.Heading };
                         fg.AddRange(g.Where(c => c.CATEGORY.ToUpper().Contains(searchText.ToUpper())));
-                        _cashGroups.Add(fg);
+                        filteredGroups.Add(fg);
                     }
                 }
                 else
                 {
-                    _cashGroups = _groups;
+                    filteredGroups = _groups;
                 }
-                lstCatg.ItemsSource = _cashGroups;
+                lstCatg.ItemsSource = filteredGroups;
             }
             catch (Exception ex)
             {

@@ -15,12 +15,12 @@ namespace PelmeLin
     {
         private bool isTap = false;
 
-        private IList<ProductDet> _category;
+        private IList<ProductDet> _product;
         public NewArrv()
         {
             InitializeComponent();
             App.pKey = "";
-            GetCategory();
+            GetProduct();
         }
         #region GetCart Cnt
         private async void GetCart()
@@ -54,7 +54,7 @@ namespace PelmeLin
             GetCart();
             if (!string.IsNullOrWhiteSpace(App.pKey) && lstCatg.ItemsSource != null)
             {
-                var view = _category.Where(c => c.PRD_CODE == App.pKey).ToList();
+                var view = _product.Where(c => c.PRD_CODE == App.pKey).ToList();
                 if (view.Count != 0)
                 {
                     var item = view.ElementAt(0);
@@ -63,7 +63,7 @@ namespace PelmeLin
             }
             base.OnAppearing();
         }
-        private async void GetCategory()
+        private async void GetProduct()
         {
             popup.IsVisible = true;
             activityIndicator.IsRunning = true;
@@ -84,8 +84,8 @@ namespace PelmeLin
                 }
                 var pcd = pcodes.Split(new string[] { "`!~" }, StringSplitOptions.None).ToList();
 
-                _category = new System.Collections.ObjectModel.ObservableCollection<ProductDet>(list);
-                foreach (var lst in _category)
+                _product = new System.Collections.ObjectModel.ObservableCollection<ProductDet>(list);
+                foreach (var lst in _product)
                 {
                     var _prdImg = new List<PrdImg>();
                     _prdImg.Add(new PrdImg { PRD_IMG = lst.IMG, PRD_CODE = lst.PRD_CODE, PRD_CODE1 = lst.PRD_CODE });
@@ -141,12 +141,12 @@ namespace PelmeLin
             Application.Current.Properties["newarvpcode"] = pcd;
             await Application.Current.SavePropertiesAsync();
             details.BACKCOLOR = "";
-            await Navigation.PushModalAsync(new NavigationPage(new PDetail(details.PRD_CODE, details.PRD_NAME, _category, true,"N")), false);
+            await Navigation.PushModalAsync(new NavigationPage(new PDetail(details.PRD_CODE, details.PRD_NAME, _product, true,"N")), false);
             isTap = false;
         }
         private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (_category != null && _category.Count != 0)
+            if (_product != null && _product.Count != 0)
             {
                  SearchText(e.NewTextValue);
             }
@@ -158,13 +158,13 @@ namespace PelmeLin
                 List<ProductDet> src;
                 if (!string.IsNullOrWhiteSpace(searchText))
                 {
-                    src = _category.Where(c => c.SEARCHTEXT.ToUpper().Contains(searchText.ToUpper()) || c.PRD_NAME.ToUpper().Contains(searchText.ToUpper())).ToList();
+                    src = _product.Where(c => c.SEARCHTEXT.ToUpper().Contains(searchText.ToUpper()) || c.PRD_NAME.ToUpper().Contains(searchText.ToUpper())).ToList();
                 }
                 else
                 {
-                    src = _category.ToList();
+                    src = _product.ToList();
                 }
-                lstCatg.ItemsSource = src.ToList();
+                lstCatg.ItemsSource = src;
             }
             catch (Exception err)
             {

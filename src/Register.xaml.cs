@@ -52,8 +52,8 @@ namespace PelmeLin
             {
                 var response1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//Register.aspx?" + uri);
                 activityIndicator.IsRunning = false;
-                var rDetails1 = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response1);
-                ChkStatus(rDetails1);
+                var rDetails = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response1);
+                ChkStatus(rDetails);
             }
             catch
             {
@@ -275,16 +275,16 @@ namespace PelmeLin
             ((Button)sender).IsEnabled = false;
             try
             {
-                var result1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//ResendOtp.aspx?unid=" + App.pDeviceId);
+                var response1 = await _client.GetStringAsync("http://service.example/adhoc/ambikas//ResendOtp.aspx?unid=" + App.pDeviceId);
 
-                var response = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result1);
-                byte result = byte.Parse(response[0]["result"].ToString());
+                var rDetails = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response1);
+                byte result = byte.Parse(rDetails[0]["result"].ToString());
 
                 if (result == 1)
                 {
                     await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
 
-                    OtpOption(response[0]["otptext"].ToString(), short.Parse(response[0]["otpexpiry"].ToString()));
+                    OtpOption(rDetails[0]["otptext"].ToString(), short.Parse(rDetails[0]["otpexpiry"].ToString()));
                 }
                 else if (result == 2)
                 {
