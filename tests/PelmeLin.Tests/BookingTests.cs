@@ -2,7 +2,7 @@ using Xunit;
 
 namespace PelmeLin.Tests
 {
-    /// <summary>Booking a product and the pending cart (jobs 8 and 9).</summary>
+    /// <summary>Booking a product and the pending cart.</summary>
     public class BookingTests
     {
         /// <summary>Home → Cookware → Pressure Cookers → Aluminium Cookers → the first product (P101, MOQ 6, ₹850).</summary>

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace PelmeLin.Tests
 {
-    /// <summary>Browsing the catalogue: categories, their levels, product lists, new arrivals, a product (jobs 3 to 7).</summary>
+    /// <summary>Browsing the catalogue: categories, their levels, product lists, new arrivals, a product.</summary>
     public class CatalogueTests
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace PelmeLin.Tests
 {
-    /// <summary>The More tab and the pages it opens (jobs 11, 13 to 17).</summary>
+    /// <summary>The More tab and the pages it opens.</summary>
     public class MoreTests
     {
         private static readonly byte[] Jpeg = { 0xFF, 0xD8, 0xFF, 0xE0, 0, 0x10, (byte)'J', (byte)'F', (byte)'I', (byte)'F', 0, 0xFF, 0xD9 };

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PelmeLin.Tests
 {
-    /// <summary>Starting the app and registering the device (jobs 1 and 2).</summary>
+    /// <summary>Starting the app and registering the device.</summary>
     public class RegisterTests
     {
         [Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace PelmeLin.Tests
 {
-    /// <summary>The Search and Accounts tabs (jobs 10 and 12).</summary>
+    /// <summary>The Search and Accounts tabs.</summary>
     public class SearchAndAccountsTests
     {
         [Fact]
