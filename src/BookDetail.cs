@@ -46,7 +46,7 @@ namespace PelmeLin
                 var client = new HttpClient();
                 string cparam = "unid=" + App.pDeviceId;
 
-                var response = await client.GetStringAsync("http://shop-api.example/adhoc/store/getCart.aspx?" + cparam);
+                var response = await client.GetStringAsync(App.pUrl + "getCart.aspx?" + cparam);
                 var records = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
                 int reccnt = Int16.Parse(records[0]["CNT"].ToString());
                 cart.Text = reccnt.ToString();
@@ -79,7 +79,7 @@ namespace PelmeLin
                 cparam = cparam + "&option=" + "details";
                 cparam = cparam + "&cnd=" + cOrd.ToString();
 
-                var response = await client.GetStringAsync("http://shop-api.example/adhoc/store/getBooking.aspx?" + cparam);
+                var response = await client.GetStringAsync(App.pUrl + "getBooking.aspx?" + cparam);
                 var books = JsonConvert.DeserializeObject<List<OrderDet>>(response);
                 lstBook.ItemsSource = books;
 
